@@ -1,0 +1,23 @@
+using System;
+
+namespace GalroRo.Interior.Threading.Model
+{
+	/// <summary>
+	/// Interface to allow public and implicit access to thread execution plans.
+	/// </summary>
+    public interface ISchedule
+    {
+		/// <summary>
+		/// Determines if the time defined by the schedule has arrived and if
+		/// the task should be allowed to execute now
+		/// </summary>
+		/// <returns>True if the the scheduled time has arrived</returns>
+        bool IsRunable();
+		/// <summary>
+		/// Returns the time until the next planned execution of the task
+		/// </summary>
+		/// <param name="dtAnchor">The time until the task should be executed</param>
+		/// <returns>System.Timers.Timer.Interval</returns>
+        int TimeUntilNextRun( DateTime dtAnchor );
+    }
+}
