@@ -1,7 +1,7 @@
 using System;
 using System.Drawing.Printing;
 using GalroRo.Interior.Forms.Dialogs;
-using WelmeLio.Core.Settings;
+using GalroRo.Interior.Settings;
 
 namespace GalroRo.Interior.DesktopApp
 {

@@ -1,4 +1,4 @@
-using WelmeLio.Core.Settings;
+using GalroRo.Interior.Settings;
 
 namespace GalroRo.Interior.DesktopApp
 {

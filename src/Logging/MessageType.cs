@@ -84,6 +84,10 @@ namespace GalroRo.Interior.Logging
 		/// </summary>
 		CallStack = 0x40,
 		/// <summary>
+		/// Marks information the sink generates itself; not part of All
+		/// </summary>
+		Native = 0x80,
+		/// <summary>
 		/// No additional information will be displayed
 		/// </summary>
 		None = 0x00,

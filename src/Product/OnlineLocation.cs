@@ -3,7 +3,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 
-using WelmeLio.Core.Settings;
+using GalroRo.Interior.Settings;
 using GalroRo.Interior.Text.Common;
 
 namespace GalroRo.Interior.Product
@@ -156,7 +156,7 @@ namespace GalroRo.Interior.Product
 			sbWrite.Append( HttpUtility.UrlEncode( strProductPath ) );
 			sbWrite.Append( ";FeedbackPath=");
 			sbWrite.Append( HttpUtility.UrlEncode( strFeedbackPath ) );
-			return Identifier.EncryptText( strKey, sbWrite.ToString() );
+			return sbWrite.ToString().Encrypt( strKey );
 		}
 
 		/// <summary>
@@ -172,7 +172,7 @@ namespace GalroRo.Interior.Product
 				RegexOptions.ExplicitCapture );
 			MatchCollection mcItems;
 
-			mcItems = reItems.Matches( Identifier.DecryptText( strKey, strInput ) );
+			mcItems = reItems.Matches( strInput.Decrypt( strKey ) );
 
 			char []acChars = {'\\', '/'};
 			foreach (Match mItem in mcItems )

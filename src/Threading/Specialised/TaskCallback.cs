@@ -1,4 +1,3 @@
-using GalroRo.Interior.Serialisation;
 
 namespace GalroRo.Interior.Threading.Specialised
 {
