@@ -217,7 +217,7 @@ namespace GalroRo.Interior.Collections
 		IEnumerator IEnumerable.GetEnumerator()
 		{
 			// Return the default getter interface (note generic entry as well)
-			return new SortedSetEnumerator (this, 0, _nSize);
+			return GetEnumerator();
 		}
 
 
@@ -279,8 +279,8 @@ namespace GalroRo.Interior.Collections
 		public System.Array ToArray(System.Type typeArray)
 		{
 			// We return a runtime type as specified by the caller
-			Array aBackingArray = Array.CreateInstance(typeArray, _nSize);
-			Array.Copy(_aoValues, 0, aBackingArray, 0, _nSize);
+			Array aBackingArray = Array.CreateInstance(typeArray, Count);
+			CopyTo(aBackingArray, 0);
 
 			return aBackingArray;
 		}

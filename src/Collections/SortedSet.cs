@@ -184,7 +184,7 @@ namespace GalroRo.Interior.Collections
 
             IEnumerator IEnumerable.GetEnumerator()
             {
-                return new SortedSetEnumerator(this, 0, this.m_nSize);
+                return this.GetEnumerator();
             }
 
             public virtual IEnumerator GetEnumerator()
@@ -237,8 +237,8 @@ namespace GalroRo.Interior.Collections
             /// </summary>
             public Array ToArray(Type typeArray)
             {
-                Array m_saValues = Array.CreateInstance(typeArray, this.m_nSize);
-                Array.Copy(this.m_aoValues, 0, m_saValues, 0, this.m_nSize);
+                Array m_saValues = Array.CreateInstance(typeArray, this.Count);
+                this.CopyTo(m_saValues, 0);
                 return m_saValues;
             }
 

@@ -279,7 +279,7 @@ namespace GalroRo.Interior.Collections
 		/// </summary>
 		IEnumerator IEnumerable.GetEnumerator() 
 		{
-			return new SortedStringSetEnumerator(this, 0, m_nSize);
+			return this.GetEnumerator();
 		}
 
 		/// <summary>
@@ -359,9 +359,9 @@ namespace GalroRo.Interior.Collections
 		public Array ToArray(Type typeArray)
 		{
 			// typeArray must be able to hold strings, or Array.Copy throws.
-			Array	      arrArray = Array.CreateInstance(typeArray, m_nSize);
+			Array	      arrArray = Array.CreateInstance(typeArray, this.Count);
 
-			Array.Copy(m_astrValues, 0, arrArray, 0, m_nSize);
+			this.CopyTo(arrArray, 0);
 			return arrArray;
 		}
 
@@ -369,13 +369,13 @@ namespace GalroRo.Interior.Collections
 		{
 			StringBuilder   sb = new StringBuilder();
 
-			for (int i = 0; i < m_nSize; i++)
+			for (int i = 0; i < this.Count; i++)
 			{
 				if (i > 0)
 				{
 					sb.Append(strSeperator);
 				}
-				sb.Append(m_astrValues[i]);
+				sb.Append(this[i]);
 			}
 			return sb.ToString();
 		}
