@@ -307,7 +307,7 @@ namespace GalroRo.Interior.Settings
         /// This walks Parent links up to the top. The result is null if the top node is not a
         /// SettingStore.
         /// </summary>
-        private SettingStore GetRoot()
+        internal SettingStore GetRoot()
         {
             var setCur = this;
             while (setCur.Parent != null)

@@ -128,12 +128,13 @@ namespace GalroRo.Interior.Settings {
         /// </summary>
         /// <param name="strName">Name of the setting.</param>
         public void Remove( string strName ) {
-            _dictValues.Remove( strName );
+            if( _dictValues.Remove( strName ) ) _setOwner.GetRoot().ValueChanged();
         }
         /// <summary>
         /// Clear this SettingCollection.
         /// </summary>
         public void Clear() {
+            if( _dictValues.Count > 0 ) _setOwner.GetRoot().ValueChanged();
             _dictValues.Clear();
         }
         /// <summary>

@@ -45,11 +45,14 @@ namespace GalroRo.Interior.Settings
 								try
 									{
 										_Load(_strFileName);
+										// Nodes read from the file are not changes.
+										_intChangeCount = 0;
 									}
 								catch (Exception e)
 									{
 										// The file exists, but we can't read it
 										// move the file to a new name and start again
+										Children.Clear();
 										String strNewName;
 										int intBadNum = 0;
 										// Picks the first unused name of the form
@@ -178,9 +181,7 @@ namespace GalroRo.Interior.Settings
 					{
 						if (_sReValidName == null)
 							{
-								// The pattern is not anchored, so any name containing at least one
-								// letter or underscore matches.
-								_sReValidName = new Regex(@"[A-Z_]([A-Z0-9_]+)?", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+								_sReValidName = new Regex(@"^[A-Z_]([A-Z0-9_]+)?\z", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 							}
 
 						if (!_sReValidName.IsMatch(strName))
@@ -362,7 +363,7 @@ namespace GalroRo.Interior.Settings
 											}
 										else
 											{
-												return Convert.ChangeType(strValue, tyType);
+												return System.ComponentModel.TypeDescriptor.GetConverter(tyType).ConvertFromString(strValue);
 											}
 									}
 							}

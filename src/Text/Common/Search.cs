@@ -93,15 +93,20 @@ namespace GalroRo.Interior.Text.Common
 						sbExpression.Append( '.' );
 						break;
 
-					// Only these characters are escaped. Others such as '+', '|', '{' and '}' pass
-					// through and keep their regex meaning.
+					// Every regex metacharacter other than the wildcards is escaped, so it
+					// matches itself.
+					case '#':
 					case '$':
 					case '(':
 					case ')':
+					case '+':
 					case '.':
 					case '[':
 					case ']':
 					case '^':
+					case '{':
+					case '|':
+					case '}':
 						sbExpression.Append( '\\' );
 						sbExpression.Append( c );
 						break;
@@ -236,19 +241,15 @@ namespace GalroRo.Interior.Text.Common
 						sbExpression.Append("''");
 						break;
 
-					// '%' and '*' are bracketed to make them literal, while '[' and ']' get a
-					// backslash prefix instead. For example, "5*" with closed ends gives "'5[*]'".
+					// '%', '*', '[' and ']' are bracketed to make them literal. For example, "5*"
+					// with closed ends gives "'5[*]'".
 					case '%':
 					case '*':
+					case '[':
+					case ']':
 						sbExpression.Append('[');
 						sbExpression.Append(c);
 						sbExpression.Append(']');
-						break;
-						
-					case '[':
-					case ']':
-						sbExpression.Append("\\");
-						sbExpression.Append(c);
 						break;
 
 					default:
