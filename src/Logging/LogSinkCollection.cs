@@ -48,7 +48,7 @@ namespace GalroRo.Interior.Logging {
 
 		internal void Write( MessageBuilder mbMessage, MessageType mtOut )
 		{
-			if(mtOut == MessageType.None) return;
+			if(mtOut == MessageType.None) { mbMessage.Clear(); return; }
 
 			lock( _objLock ) {
 				for(int ixSink = 0; ixSink < _lstSinks.Count; ixSink++) {

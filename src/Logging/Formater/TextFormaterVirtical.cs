@@ -93,7 +93,7 @@ namespace GalroRo.Interior.Logging.Formater
 				if (_aiAddInfo.NeedCallStack)
 				{
 					_sbBuffer.Append(Environment.NewLine);
-					_sbBuffer.Append("Call Stack:");
+					_sbBuffer.AppendLine("Call Stack:");
 					// The stack follows on the line after the header with no newline after the
 					// last entry, so the next message opens with one.
 					_WriteCallstack(_aiAddInfo.CallStack);
