@@ -157,6 +157,7 @@ namespace GalroRo.Interior.Threading
 
 		void ITaskManager.ReportError(Exception expError)
 		{
+			m_intTasksErrored++;
 			OnThreadError( expError );
 		}
 

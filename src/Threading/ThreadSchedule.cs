@@ -118,6 +118,43 @@ namespace GalroRo.Interior.Threading {
         }
         #endregion
         #region Event Handlers
+        /// <summary>
+        /// Abandons tasks past their run time, starts the due ones the executor has room for,
+        /// then waits until the next item is due or a wake arrives.
+        /// </summary>
+        protected override void OnRun() {
+            while ( this.Thread_Required ) {
+                int intWait = Timeout.Infinite;
+                for ( int intIndex = 0; intIndex < m_sicTasks.Count && this.Thread_Required; intIndex++ ) {
+                    AgendaItem<TRun> aiItem = m_sicTasks[ intIndex ];
+                    int intDue;
+                    if ( aiItem.Task.IsExecuting() ) {
+                        intDue = aiItem.TimeUntilEnd();
+                        if ( intDue <= 0 ) {
+                            m_etExecutor.AbandonTask( delegate( TRun tTest ) { return Object.Equals( tTest, aiItem.Task ); } );
+                            continue;
+                        }
+                    } else if ( aiItem.Adjenda.IsRunable() ) {
+                        intDue = aiItem.Adjenda.TimeUntilNextRun( aiItem.LastStart );
+                        if ( intDue <= 0 ) {
+                            // A busy executor wakes this thread when a task completes.
+                            if ( !m_etExecutor.CheckAvailable( m_sicTasks.CountIminentTasks( 0 ) ) ) continue;
+                            aiItem.StampLastStart();
+                            m_etExecutor.ExecuteTask( aiItem.Task );
+                            intDue = aiItem.Adjenda.TimeUntilNextRun( aiItem.LastStart );
+                        }
+                    } else {
+                        continue;
+                    }
+                    if ( intWait == Timeout.Infinite || intDue < intWait ) {
+                        intWait = Math.Max( 0, intDue );
+                    }
+                }
+                if ( this.Thread_Required ) {
+                    this.Thread_Wait( intWait );
+                }
+            }
+        }
         protected override void OnThreadStopped( bool bIntended ) {
             // The agenda is emptied whenever the thread stops, whether intended or not, so a
             // restart begins with no tasks.

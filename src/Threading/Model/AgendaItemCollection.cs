@@ -55,8 +55,8 @@ namespace GalroRo.Interior.Threading.Model {
         /// Add a manual schedule to the schedule list.
         /// </summary>
         public AgendaItem<TRun> Add( ISchedule scDiary, TimeSpan txMaxRunTime, TRun tAdd ) {
+            AgendaItem<TRun> aiFound = null;
             lock( m_objLock ) {
-                AgendaItem<TRun> aiFound = null;
                 // Duplicates are detected with Object.Equals on the task, so equality overrides on
                 // TRun decide what counts as the same task.
                 aiFound = m_lstScheduledItems.Find( delegate( AgendaItem<TRun> test ) { return Object.Equals( test.Task, tAdd ); } );
@@ -66,8 +66,10 @@ namespace GalroRo.Interior.Threading.Model {
                 } else {
                     throw new ArgumentException( "Task already in the list." );
                 }
-                return aiFound;
             }
+            // The owner is woken outside the lock so it looks at the new item at once.
+            m_tmOwner.WakeManager();
+            return aiFound;
         }
         /// <summary>
         /// Remove the task from the agenda.

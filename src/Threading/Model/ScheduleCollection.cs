@@ -105,15 +105,19 @@ namespace GalroRo.Interior.Threading.Model
 		{
 			lock (m_objLock)
 			{
-				// Starting at int.MaxValue means an empty collection reports int.MaxValue;
-				// otherwise the smallest child value wins, e.g. children at 500 and 120 give 120.
+				// Starting at int.MaxValue means a collection with no runnable child reports
+				// int.MaxValue; otherwise the smallest runnable child value wins, e.g. children at
+				// 500 and 120 give 120.
 				int intResult = int.MaxValue;
 
 				for (int intIndex = 0; intIndex < m_lstSchedules.Count; intIndex++)
 				{
 					ISchedule schItem = m_lstSchedules[intIndex];
 
-					intResult = Math.Min( intResult, schItem.TimeUntilNextRun( dtAnchor ) );
+					if (schItem.IsRunable())
+					{
+						intResult = Math.Min( intResult, schItem.TimeUntilNextRun( dtAnchor ) );
+					}
 				}
 
 				return intResult;

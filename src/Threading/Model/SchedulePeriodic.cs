@@ -37,7 +37,7 @@ namespace GalroRo.Interior.Threading.Model
 
         public int TimeUntilNextRun(DateTime dtAnchor)
         {
-            return (int)( GetStartTime( dtAnchor, true ) - DateTime.Now ).TotalMilliseconds;
+            return (int)Math.Min( Int32.MaxValue, ( GetStartTime( dtAnchor, true ) - DateTime.Now ).TotalMilliseconds );
         }
 
         public bool IsRunable()

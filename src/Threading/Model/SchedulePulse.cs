@@ -31,7 +31,7 @@ namespace GalroRo.Interior.Threading.Model {
 			DateTime dtDue = new DateTime();
 			dtDue = GetStartTime( dtAnchor );
 
-			return (int)( dtDue - DateTime.Now ).TotalMilliseconds;
+			return (int)Math.Min( Int32.MaxValue, ( dtDue - DateTime.Now ).TotalMilliseconds );
 		}
 
 		public bool IsRunable()
