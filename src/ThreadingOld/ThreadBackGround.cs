@@ -527,7 +527,7 @@ namespace GalroRo.Interior.ThreadingOld
 
 							// Waits until the worker has left OnHold, with a 5000 ms limit as in
 							// Thread_Hold.
-							m_tcState.WaitForNotRequiredState( Status.OnHold, 5000 );
+							m_tcState.WaitForSyncState( 5000 );
 						}
 						finally
 						{

@@ -10,5 +10,72 @@ namespace GalroRo.Interior.ThreadingOld
     /// </summary>
     public delegate TimeSpan ThreadCallbackPollDelegate(ThreadCallbackPoll tpCaller);
     #endregion
-    
+
+	//--------------------------------------------------------------------
+    public class ThreadCallbackPoll : global::GalroRo.Interior.ThreadingOld.ThreadBackGround, IStartable, IStartableStatus
+    {
+		#region Construction
+
+		//------------------------------------------------------------
+		public ThreadCallbackPoll( ThreadCallbackPollDelegate tpcbMeathod )
+		{
+			m_tpcbMeathod = tpcbMeathod;
+		}
+
+		#endregion
+
+
+		#region IStartable
+
+		//------------------------------------------------------------
+		public bool Start()
+		{
+			return Thread_Start();
+		}
+
+		//------------------------------------------------------------
+		public void Stop()
+		{
+			Thread_Stop();
+		}
+
+		//------------------------------------------------------------
+		public bool Restart()
+		{
+			return Thread_Restart();
+		}
+
+		#endregion
+
+		#region IStartableStatus
+
+		//------------------------------------------------------------
+		public Status Status
+		{
+			get{ return( Thread_Status ); }
+		}
+
+		public Boolean Running
+		{
+			get{ return( Thread_Running ); }
+			set{ Thread_Running = value; }
+		}
+
+		#endregion
+
+	    #region Protoected Methods
+
+		//------------------------------------------------------------
+		protected override int OnIdle()
+		{
+			// The delegate returns how long to wait before it is called again.
+			return (int)m_tpcbMeathod( this ).TotalMilliseconds;
+		}
+
+		#endregion Protected Methods
+
+		ThreadCallbackPollDelegate m_tpcbMeathod;
+
+    }; // class ThreadCallbackPoll
+
 }

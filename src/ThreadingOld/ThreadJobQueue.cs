@@ -552,6 +552,7 @@ namespace GalroRo.Interior.ThreadingOld
 			/// <param name="bExiting">True if the job queue is exiting.</param>
 			internal void _DoCallback(bool bExiting)
 			{
+				lock (this.m_objLock) { if (m_jsState == JobStatus.Cancelled) return; }
 				try
 				{
 					//!  Advance the status without changing it's progress state 
