@@ -345,6 +345,13 @@ namespace GalroRo.Interior.WEB.Parser
 				}
 			}
 
+			// The text after the last tag, or of a page with no tag, is reported at the end.
+			if (intLength > intInner && phtReceiver.IsRunning())
+			{
+				strInner = strPageHTML.Substring(intInner, intLength - intInner).Trim();
+				phtReceiver.OnInnerText(this, strInner);
+			}
+
 			phtReceiver.OnEndParse(this);
 			// Runs after OnEndParse, so the receiver can still read the stack of unclosed tags
 			// inside that callback.

@@ -84,6 +84,7 @@ namespace GalroRo.Interior.WEB.Resource
 					// Created under the lock so a concurrent Abort sees either no state or a fully
 					// set one.
 					m_fsCurrent = new FetchState(strURL, resPage);
+					m_fsCurrent.TimeOut = m_nTimeOut;
 					if(m_wpProxy != null)
 					{
 						m_fsCurrent.Proxy = m_wpProxy;
@@ -163,6 +164,7 @@ namespace GalroRo.Interior.WEB.Resource
 			private Result			m_resPage = null;
 
 			private WebProxy		m_wpProxy = null;
+			private int				m_nTimeOut = 60;
 
 			private HttpWebRequest	m_hwrRequest = null;
 			private HttpWebResponse	m_hwrResponse = null;
@@ -180,6 +182,7 @@ namespace GalroRo.Interior.WEB.Resource
 				m_resPage = resPage;
 
 				m_uriFetch = new Uri(strURL);
+				m_resPage.RequestURL = m_uriFetch.AbsoluteUri;
 
 				m_acbGetResponse = new AsyncCallback(GetResponseCallback);
 				m_acbRead = new AsyncCallback(ReadCallBack);
@@ -205,6 +208,15 @@ namespace GalroRo.Interior.WEB.Resource
 				get { return m_expError; }
 			}
 
+			/// <summary>
+			/// Time-out of the request in seconds.
+			/// </summary>
+			public int TimeOut
+			{
+				get { lock(m_objLock) { return m_nTimeOut; } }
+				set { lock(m_objLock) { m_nTimeOut = value; } }
+			}
+
 		#endregion
 
 		#region FetchState Provider ///////////////////////////////////////////////
@@ -227,6 +239,7 @@ namespace GalroRo.Interior.WEB.Resource
 					}
 					else
 					{
+						m_resPage.DownloadErrored();
 						// Rethrown on the calling thread so errors raised in callbacks reach the
 						// Fetch caller.
 						throw m_expError;
@@ -263,6 +276,8 @@ namespace GalroRo.Interior.WEB.Resource
 							m_hwrRequest.Proxy = m_wpProxy;
 						}
 						m_hwrRequest.Credentials = CredentialCache.DefaultCredentials;
+						m_hwrRequest.Timeout = m_nTimeOut * 1000;
+						m_hwrRequest.ReadWriteTimeout = m_nTimeOut * 1000;
 
 						m_hwrRequest.AllowAutoRedirect = true;
 						m_hwrRequest.MaximumAutomaticRedirections = 4;
@@ -339,22 +354,23 @@ namespace GalroRo.Interior.WEB.Resource
 
 			private void CompleteOperation(Exception expError)
 			{//no throws
-				// On error the stream, response and request are only dropped, not closed.
+				// The stream, response and request are closed whether or not there was an error, so
+				// no connection is left open.
 				if(m_stmResponse != null)
 				{
-					if(expError == null) m_stmResponse.Close();
+					m_stmResponse.Close();
 					m_stmResponse = null;
 				}
 
 				if(m_hwrResponse != null)
 				{
-					if(expError == null) m_hwrResponse.Close();
+					m_hwrResponse.Close();
 					m_hwrResponse = null;
 				}
 
 				if(m_hwrRequest != null)
 				{    
-					if(expError == null) m_hwrRequest.Abort();
+					m_hwrRequest.Abort();
 					m_hwrRequest = null;
 				}
 

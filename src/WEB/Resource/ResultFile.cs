@@ -13,9 +13,9 @@ namespace GalroRo.Interior.WEB.Resource
 		public ResultFile( string strFileName )
 		{
 			m_strFileName = strFileName;
-			// The file is opened for writing while other readers may still read it. The stream
-			// stays open until completion, failure or disposal.
-			m_fsOutput = new FileStream( m_strFileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read );
+			// The file is opened for writing, replacing any old content, while other readers may
+			// still read it. The stream stays open until completion, failure or disposal.
+			m_fsOutput = new FileStream( m_strFileName, FileMode.Create, FileAccess.Write, FileShare.Read );
 		}
 
 		/// <summary>

@@ -130,12 +130,12 @@ namespace GalroRo.Interior.WEB.Resource
 				public static Encoding GetBufferEncoding(byte[] abSource, out int intLength)
 					{
 						Encoding encOut = null;
-						// UTF-32's preamble starts with the UTF-16 little-endian mark, so with
-						// this order a UTF-32 BOM matches Unicode first.
+						// UTF-32's preamble starts with the UTF-16 little-endian mark, so UTF-32 is
+						// tested before Unicode.
 						Encoding[] aencList = new Encoding[]{Encoding.UTF8,
+																				Encoding.UTF32,
 																				Encoding.Unicode,
-																				Encoding.BigEndianUnicode,
-																				Encoding.UTF32};
+																				Encoding.BigEndianUnicode};
 
 						intLength = 0;
 						foreach (Encoding encTest in aencList)
