@@ -197,7 +197,7 @@ namespace GalroRo.Interior.Product
 				sbBody.Append("</TD>\r\n");
 				sbBody.Append("</TR>\r\n");
 			}
-
+			sbBody.Append("</TABLE>\r\n");
 		}
 
 		/// <summary>

@@ -40,16 +40,14 @@ namespace GalroRo.Interior.Product
 				Process thisProcess = Process.GetCurrentProcess();
 
 				sbMessage.Append("Application=");
-				// Application, Version and Content are URL-encoded here. Message and From are
-				// appended as given, so any '&' or '=' in them reaches the server unencoded.
 				sbMessage.Append( System.Web.HttpUtility.UrlEncode( thisProcess.ProcessName ) );
 				sbMessage.Append("&Version=");
 				sbMessage.Append( System.Web.HttpUtility.UrlEncode( 
 					thisProcess.MainModule.FileVersionInfo.ProductVersion ) );
 				sbMessage.Append("&Message=");
-				sbMessage.Append( strMessage );
+				sbMessage.Append( System.Web.HttpUtility.UrlEncode( strMessage ) );
 				sbMessage.Append("&From=");
-				sbMessage.Append( strFrom );
+				sbMessage.Append( System.Web.HttpUtility.UrlEncode( strFrom ) );
 				sbMessage.Append("&Content=");
 				sbMessage.Append( System.Web.HttpUtility.UrlEncode( strContent ) );
 			

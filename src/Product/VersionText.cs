@@ -111,11 +111,11 @@ namespace GalroRo.Interior.Product {
             m_strAuther = oVersionInfo.CompanyName;
 
             if (bProse) {
-                m_strProse = oVersionInfo.LegalCopyright.Trim();
+                m_strProse = ( oVersionInfo.LegalCopyright ?? string.Empty ).Trim();
                 if (m_strProse.Length > 0) {
                     m_strProse += "\n\n";
                 }
-                m_strProse += oVersionInfo.Comments.Trim();
+                m_strProse += ( oVersionInfo.Comments ?? string.Empty ).Trim();
             }
         }
 	}
