@@ -2,6 +2,7 @@ using System;
 using System.Drawing.Printing;
 using GalroRo.Interior.Forms.Dialogs;
 using GalroRo.Interior.Settings;
+using GalroRo.Interior.SettingsSpecialised;
 
 namespace GalroRo.Interior.DesktopApp
 {
@@ -71,10 +72,11 @@ namespace GalroRo.Interior.DesktopApp
         public static void SearchReplace_LoadSettings(SettingStore ssSettings, string strPath, SearchReplace srdSearchReplace, bool bIncReplace)
         {   Setting sCurent = ssSettings.AddPath(strPath);
 
-            srdSearchReplace.FindWhatMRU = sCurent.GetValue("FindWhatMRU", String.Empty);
+            // The MRU entries are stored one per line, as '\0' cannot stand in an XML file.
+            srdSearchReplace.FindWhatMRU = String.Join("\0", sCurent.StringArrayRead("FindWhatMRU", '\n'));
 
             if (bIncReplace == true) {
-                srdSearchReplace.ReplaceWithMRU = sCurent.GetValue("ReplaceWithMRU", String.Empty);
+                srdSearchReplace.ReplaceWithMRU = String.Join("\0", sCurent.StringArrayRead("ReplaceWithMRU", '\n'));
             }
 
             srdSearchReplace.WholeWordOnly = sCurent.GetValue("WholeWordOnly", false);
@@ -88,10 +90,10 @@ namespace GalroRo.Interior.DesktopApp
 
             sCurent.Children.Clear();
 
-            sCurent["FindWhatMRU"] = srdSearchReplace.FindWhatMRU;
+            sCurent.StringArrayWrite("FindWhatMRU", srdSearchReplace.FindWhatMRU.Split('\0'), '\n');
 
             if (bIncReplace == true) {
-                sCurent["ReplaceWithMRU"] = srdSearchReplace.ReplaceWithMRU;
+                sCurent.StringArrayWrite("ReplaceWithMRU", srdSearchReplace.ReplaceWithMRU.Split('\0'), '\n');
             }
 
             sCurent["WholeWordOnly"] = srdSearchReplace.WholeWordOnly;

@@ -74,10 +74,25 @@ namespace GalroRo.Interior.Tests
 			}
 		}
 
+		private static void ReadSmtpPort()
+		{
+			AppDomain.CurrentDomain.SetData( "Port", new SmtpClient().Port );
+		}
+
+		private static void SendReport()
+		{
+			FeedbackTransport.Send( "127.0.0.1", "dev@example.org", new ErrorReport( Caught() ) );
+		}
+
 		[Fact]
 		public void SendMailsTheReportToTheSmtpServer()
 		{
-			int intPort = new SmtpClient().Port;
+			// Under Mono, once System.Web's HtmlTextWriter has run, the configuration is read as a
+			// web application's and the mail settings of App.config are lost; a domain of its own
+			// reads them afresh.
+			AppDomain adMail = AppDomain.CreateDomain( "Mail", null, AppDomain.CurrentDomain.SetupInformation );
+			adMail.DoCallBack( ReadSmtpPort );
+			int intPort = (int)adMail.GetData( "Port" );
 			Assert.NotEqual( 25, intPort );
 			ProcessStartInfo psiServer = new ProcessStartInfo( "/usr/bin/python3", "-u -m aiosmtpd -n -l 127.0.0.1:" + intPort )
 			{
@@ -96,12 +111,13 @@ namespace GalroRo.Interior.Tests
 						try { using( new TcpClient( "127.0.0.1", intPort ) ) return true; }
 						catch( SocketException ) { return false; }
 					} ) );
-					FeedbackTransport.Send( "127.0.0.1", "dev@example.org", new ErrorReport( Caught() ) );
+					adMail.DoCallBack( SendReport );
 					Assert.True( ThreadingTests.WaitFor( () => { lock( sbReceived ) return sbReceived.ToString().Contains( "END MESSAGE" ); } ) );
 				}
 				finally
 				{
 					procServer.Kill();
+					AppDomain.Unload( adMail );
 				}
 			}
 			string strMail = sbReceived.ToString();

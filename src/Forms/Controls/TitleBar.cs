@@ -32,7 +32,7 @@ namespace GalroRo.Interior.Forms.Controls
             // Text is laid out in the full client rectangle and wraps or clips to it.
             Rectangle recText = new Rectangle(0, 0, this.Width, this.Height);
             SolidBrush brush = new SolidBrush(this.ForeColor);
-            g.DrawString("Some text in here", this.Font, brush, recText);
+            g.DrawString(this.Text, this.Font, brush, recText);
             brush.Dispose();
 
             base.OnPaint(e);

@@ -100,6 +100,8 @@ namespace GalroRo.Interior.Forms.Dialogs
 
         private void btnActAll_Click(object sender, EventArgs e)
         {
+            // Acting on all acts on every document, checked or not.
+            foreach (ListViewItem lviItem in lvDocuments.Items) lviItem.Checked = true;
             this.Close();
         }
 

@@ -41,8 +41,7 @@ public class SearchReplace
 	private Meathod                             meathodSearch                   =       Meathod.Normal;
 
 	/// <summary>
-	/// Cached search pattern; Form_Read clears it. It is never cleared by the property setters, so
-	/// changing a property in code does not rebuild it.
+	/// Cached search pattern; Form_Read and the setters of the properties it is built from clear it.
 	/// </summary>
 	private Regex                               reSearchExp                     =                     null;
 
@@ -147,7 +146,7 @@ public class SearchReplace
 	public String                               FindWhat
 	{
 		get {return strFindWhat;}
-		set {strFindWhat = value;}
+		set {strFindWhat = value; reSearchExp = null;}
 	}
 	public String                               FindWhatMRU
 	{
@@ -157,6 +156,7 @@ public class SearchReplace
 			strFindWhatMRU = value;
 			// Setting the MRU list also replaces the current text with the list's top entry.
 			strFindWhat = Windows.MRUList.GetTop(strFindWhatMRU);
+			reSearchExp = null;
 		}
 	}
 
@@ -221,24 +221,24 @@ public class SearchReplace
 	public Boolean                              WholeWordOnly
 	{
 		get {return bWholeWordOnly;}
-		set {bWholeWordOnly = value;}
+		set {bWholeWordOnly = value; reSearchExp = null;}
 	}
 	public Boolean                              MatchCase
 	{
 		get {return bMatchCase;}
-		set {bMatchCase = value;}
+		set {bMatchCase = value; reSearchExp = null;}
 	}
 
 
 	public Meathod                              SearchMeathod
 	{
 		get {return meathodSearch;}
-		set {meathodSearch = value;}
+		set {meathodSearch = value; reSearchExp = null;}
 	}
 	public Direction                            SearchDirection
 	{
 		get {return directionSearch;}
-		set {directionSearch = value;}
+		set {directionSearch = value; reSearchExp = null;}
 	}
 
 

@@ -34,6 +34,8 @@ namespace GalroRo.Interior.Forms.Windows {
         }
 
         public override bool Equals( object obj ) {
+            ListEntry leOther = obj as ListEntry;
+            if (leOther != null) return this.strName.Equals( leOther.strName );
             // Compares the name with obj itself, so an entry equals a string holding the same
             // name.
             return this.strName.Equals( obj );

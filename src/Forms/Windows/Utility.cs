@@ -26,7 +26,8 @@ public class Utility
 	{
 		int                               iErroredControls    = 0                             ;
 
-		foreach (Control cntrlMatch in cntrlRoot.Controls)
+		// A copy is walked, as GetError may add a child to the parent under Mono.
+		foreach (Control cntrlMatch in new System.Collections.ArrayList(cntrlRoot.Controls))
 		{
 			// Children are counted before the parent is tested, so a container with its own error
 			// text adds one on top of its errored children.
