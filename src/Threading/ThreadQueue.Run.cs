@@ -1,5 +1,3 @@
-using System;
-
 namespace GalroRo.Interior.Threading
 {
 	public partial class ThreadQueue<TRun, TExe>
