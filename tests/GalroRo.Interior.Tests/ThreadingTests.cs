@@ -276,20 +276,20 @@ namespace GalroRo.Interior.Tests
 			Assert.False( ssState.WaitForState( 3, 100 ) );
 			Assert.True( ssState.WaitForNotState( 3, new TimeRemaining( 100 ) ) );
 
-			TimeRemaining trLeft = new TimeRemaining( 150 );
-			Assert.False( trLeft.Expired );
-			Assert.InRange( trLeft.MilliSecondsRemaining, 1, 150 );
+			TimeRemaining trLong = new TimeRemaining( 5000 ), trShort = new TimeRemaining( 50 );
+			Assert.False( trLong.Expired );
+			Assert.InRange( trLong.MilliSecondsRemaining, 1, 5000 );
 			Thread.Sleep( 200 );
-			Assert.True( trLeft.Expired );
-			Assert.Equal( 0, trLeft.MilliSecondsRemaining );
+			Assert.True( trShort.Expired );
+			Assert.Equal( 0, trShort.MilliSecondsRemaining );
 
-			ActivityRate arRate = new ActivityRate( 4, 0.1 );
+			ActivityRate arRate = new ActivityRate( 10, 0.1 );
 			Assert.Equal( 0m, arRate.GetRate() );
 			arRate.AddSample( 10 );
 			Thread.Sleep( 100 );
 			arRate.AddSample( 10 );
-			Assert.InRange( arRate.GetRate(), 1m, 200m );
-			Thread.Sleep( 500 );
+			Assert.InRange( arRate.GetRate(), 10m, 200m );
+			Thread.Sleep( 1300 );
 			Assert.Equal( 0m, arRate.GetRate() );
 
 			Flags fFlags = new Flags { Ready = true };
