@@ -179,6 +179,8 @@ namespace GalroRo.Interior.Logging
 				dtCurrent = DateTime.Now;
 				dtFile = new DateTime();
 
+				// On a first run no log has made the folder yet, so there is nothing to remove.
+				if (!Directory.Exists(Output_MakeDirectory())) return 0;
 				astrFiles = Directory.GetFiles(Output_MakeDirectory());
 
 				while (intFile < astrFiles.Length)

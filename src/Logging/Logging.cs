@@ -72,14 +72,14 @@ namespace GalroRo.Interior.Logging
 		/// <para>Calling this method is the same as Writing a very low grade (MessageType.Infomration) information or log message. Value Category == string.Empty </para></summary>
 		/// <param name="strMessage">Message to write out</param>
 		public static void Write(string strMessage)
-		{ Sinks.Write(strMessage, string.Empty, AdditionalInfo.None, _mtMaster); }
+		{ Sinks.Write(strMessage, string.Empty, AdditionalInfo.None, MessageType.Information & _mtMaster); }
 
 		/// <summary>Writes a simple message out to the log sink, note that logging happens even if the application is not in configured mode.
 		/// <para>Calling this method is the same as Writing a very low grade (MessageType.Infomration) information or log message.</para></summary>
 		/// <param name="strMessage">Message to write out</param>
 		/// <param name="strCategory">Category of mesage, as desired, note that excluded messsage types on this sink are not reported regardless of category</param>
 		public static void Write(string strMessage, string strCategory)
-		{ Sinks.Write(strMessage, strCategory, AdditionalInfo.None, _mtMaster); }
+		{ Sinks.Write(strMessage, strCategory, AdditionalInfo.None, MessageType.Information & _mtMaster); }
 
 		/// <summary>Overload allowing an additional filter parameter that only existing within this one specific call</summary>
 		public static void Write(string strMessage, string strCategory, MessageType mtOut)
@@ -91,12 +91,12 @@ namespace GalroRo.Interior.Logging
 		/// <summary>Overload allowing additional information (such as and Exception and most derived classes) to be associated with the message that is logged.</summary>
 		/// <remark>Original message and Info will be passed to the Log target in an outut message, but this additional metadata is provided to the log target only, not as part of the output string.</remark>
 		public static void Write(string strMessage, AdditionalInfo aiExtraInfo)
-		{ Sinks.Write(strMessage, string.Empty, aiExtraInfo, _mtMaster); }
+		{ Sinks.Write(strMessage, string.Empty, aiExtraInfo, MessageType.Information & _mtMaster); }
 
 		/// <summary>Overload allowing additional information (such as and Exception and most derived classes) to be associated with the message that is logged.</summary>
 		/// <remark>Original message and Info will be passed to the Log target in an outut message, but this additional metadata is provided to the log target only, not as part of the output string.</remark>
 		public static void Write(string strMessage, string strCategory, AdditionalInfo aiExtraInfo)
-		{ Sinks.Write(strMessage, strCategory, aiExtraInfo, _mtMaster); }
+		{ Sinks.Write(strMessage, strCategory, aiExtraInfo, MessageType.Information & _mtMaster); }
 
 		/// <summary>Overload allowing an additional filter parameter that only exists within this one specific call</summary>
 		public static void Write(string strMessage, string strCategory, MessageType mtOut, AdditionalInfo aiExtraInfo)

@@ -85,6 +85,8 @@ namespace GalroRo.Interior.Settings {
                     // Branches are never loaded directly; their children are merged by the
                     // recursion below.
                     if( bOverwrite && !setTarget.IsBranch() ) {
+                        // An overwritten value counts as a change, so a later Save writes it.
+                        if( !object.Equals( setTarget.Value, setPair.Value.Value ) ) _setOwner.GetRoot().ValueChanged();
                         setTarget.Load( setPair.Value );
                     }
                 } else {

@@ -254,6 +254,9 @@ namespace GalroRo.Interior.Settings
 													// the XML becomes nesting in the tree.
 													sLast = sLast.Children.Add(xmlInput.Name);
 													strCurType = xmlInput.GetAttribute("Type");
+													// An empty element has no EndElement, so it steps
+													// back to its parent at once.
+													if (xmlInput.IsEmptyElement) sLast = sLast.Parent;
 													break;
 												case XmlNodeType.EndElement:
 													sLast = sLast.Parent;
@@ -363,7 +366,7 @@ namespace GalroRo.Interior.Settings
 											}
 										else
 											{
-												return System.ComponentModel.TypeDescriptor.GetConverter(tyType).ConvertFromString(strValue);
+												return System.ComponentModel.TypeDescriptor.GetConverter(tyType).ConvertFromInvariantString(strValue);
 											}
 									}
 							}
@@ -427,7 +430,9 @@ namespace GalroRo.Interior.Settings
 												if (bUseType == true)
 													{
 														xmlOutput.WriteAttributeString("Type", tyType.AssemblyQualifiedName);
-														xmlOutput.WriteString(kvpCur.Value.Value.ToString());
+														// The converter's invariant text is what _ParseValue
+														// reads back.
+														xmlOutput.WriteString(System.ComponentModel.TypeDescriptor.GetConverter(tyType).ConvertToInvariantString(kvpCur.Value.Value));
 													}
 											}
 

@@ -870,9 +870,13 @@ namespace GalroRo.Interior.ThreadingOld
 			m_tcState.ThreadState = Status.Stopped;
 
 			// Clears the queue and the thread reference, so a later Thread_Start creates a new
-			// thread.
+			// thread. A request pushed after this worker stopped itself found it still alive and
+			// started nothing, so a new worker runs it instead.
 			lock( m_objLock )
-				_ResetState();
+				if( m_thrWorker == Thread.CurrentThread && m_alRequests != null && m_alRequests.Count > 0 )
+					_StartThread();
+				else
+					_ResetState();
 		}
 		//_______________________________________________________________________
 		private bool _EnsureThread()

@@ -68,8 +68,9 @@ namespace GalroRo.Interior.ThreadingOld
 		//------------------------------------------------------------
 		protected override int OnIdle()
 		{
-			// The delegate returns how long to wait before it is called again.
-			return (int)m_tpcbMeathod( this ).TotalMilliseconds;
+			// The delegate returns how long to wait before it is called again; the wait is kept
+			// between zero and the longest an int allows, as the schedules do.
+			return (int)Math.Max( 0, Math.Min( Int32.MaxValue, m_tpcbMeathod( this ).TotalMilliseconds ) );
 		}
 
 		#endregion Protected Methods

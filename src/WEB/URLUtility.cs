@@ -95,10 +95,15 @@ namespace GalroRo.Interior.WEB
 									Uri uriTargetURL;
 									try
 									{
-										// An already absolute URL is returned normalised.
-										uriTargetURL = new Uri(strURL);
+										// An already absolute URL is returned normalised. A link that
+										// starts with '/' is resolved against the host page below, as
+										// Mono reads it as an absolute file path.
+										if (!strURL.StartsWith("/"))
+											{
+												uriTargetURL = new Uri(strURL);
 
-										return uriTargetURL.AbsoluteUri;
+												return uriTargetURL.AbsoluteUri;
+											}
 									}
 									catch (Exception)
 									{

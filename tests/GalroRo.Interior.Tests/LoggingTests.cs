@@ -82,6 +82,27 @@ namespace GalroRo.Interior.Tests
 		}
 
 		[Fact]
+		public void PlainMessagesAreInformation()
+		{
+			RecordingSink rsAll = new RecordingSink( MessageType.All );
+			RecordingSink rsErrors = new RecordingSink( MessageType.Error | MessageType.Warning );
+			Logging.Logging.Sinks.Add( rsAll );
+			Logging.Logging.Sinks.Add( rsErrors );
+			try
+			{
+				Logging.Logging.Write( "plain" );
+				Logging.Logging.Write( "plain", "Cat", AdditionalInfo.None );
+			}
+			finally
+			{
+				Logging.Logging.Sinks.Remove( rsAll, true );
+				Logging.Logging.Sinks.Remove( rsErrors, true );
+			}
+			Assert.Equal( new[] { "Information : plain", "Information Cat: plain" }, rsAll.Lines.ToArray() );
+			Assert.Empty( rsErrors.Lines );
+		}
+
+		[Fact]
 		public void FilteredBuilderIsClearedForTheNextMessage()
 		{
 			RecordingSink rsSink = new RecordingSink( MessageType.All );
@@ -131,6 +152,15 @@ namespace GalroRo.Interior.Tests
 				Assert.EndsWith( " - Log file opened.", astrLines[1] );
 				Assert.Equal( "first line", astrLines[3] );
 				Assert.EndsWith( " - Log file closed.", astrLines[5] );
+			}
+		}
+
+		[Fact]
+		public void NoOldLogsToRemoveBeforeTheFirstLog()
+		{
+			using( TempDir tdDir = new TempDir() )
+			{
+				Assert.Equal( 0, new LogFile( tdDir.Path, "fresh" ).RemoveOldLogFiles( 7 ) );
 			}
 		}
 

@@ -77,13 +77,33 @@ namespace GalroRo.Interior.Tests
 				ssWrite.SetValue( "Times\\Span", TimeSpan.FromMinutes( 90 ) );
 				ssWrite.SetValue( "Times\\Id", gId );
 				ssWrite.SetValue( "Times\\Name", "kept" );
+				ssWrite.SetValue( "Times\\Where", new System.Drawing.Point( 1, 2 ) );
+				ssWrite.SetValue( "Times\\Colour", System.Drawing.Color.Red );
 				ssWrite.Save();
 
 				SettingStore ssRead = new SettingStore( strFile );
 				Assert.Equal( TimeSpan.FromMinutes( 90 ), ssRead.GetValue<TimeSpan>( "Times\\Span", TimeSpan.Zero ) );
 				Assert.Equal( gId, ssRead.GetValue<Guid>( "Times\\Id", Guid.Empty ) );
 				Assert.Equal( "kept", ssRead["Times\\Name"] );
+				Assert.Equal( new System.Drawing.Point( 1, 2 ), ssRead["Times\\Where"] );
+				Assert.Equal( System.Drawing.Color.Red, ssRead["Times\\Colour"] );
 				Assert.Empty( Directory.GetFiles( tdDir.Path, "*.setbad*" ) );
+			}
+		}
+
+		[Fact]
+		public void EmptyBranchKeepsLaterSiblingsAtTheirLevel()
+		{
+			using( TempDir tdDir = new TempDir() )
+			{
+				SettingStore ssWrite = new SettingStore( tdDir.File( "app.settings" ) );
+				ssWrite.AddPath( "Window/Layout" );
+				ssWrite["Zoom"] = 3;
+				ssWrite.Save();
+
+				SettingStore ssRead = new SettingStore( tdDir.File( "app.settings" ) );
+				Assert.Equal( 3, ssRead["Zoom"] );
+				Assert.Null( ssRead.GotoPath( "Window/Zoom" ) );
 			}
 		}
 
@@ -131,6 +151,24 @@ namespace GalroRo.Interior.Tests
 				Assert.Null( ssRead.GotoPath( "Z" ) );
 				ssFirst.Import( tdDir.File( "more" ), "*.xml", true, false );
 				Assert.Equal( "imported", ssFirst["A/B"] );
+			}
+		}
+
+		[Fact]
+		public void ImportOverwritesAreSaved()
+		{
+			using( TempDir tdDir = new TempDir() )
+			{
+				SettingStore ssStore = new SettingStore( tdDir.File( "app.settings" ) );
+				ssStore["A/B"] = "changed";
+				ssStore.Save();
+				Directory.CreateDirectory( tdDir.File( "more" ) );
+				SettingStore ssPart = new SettingStore( Path.Combine( tdDir.File( "more" ), "one.xml" ) );
+				ssPart["A/B"] = "imported";
+				ssPart.Save();
+
+				Assert.Equal( 1, ssStore.Import( tdDir.File( "more" ), "*.xml", true, true ) );
+				Assert.Equal( "imported", new SettingStore( tdDir.File( "app.settings" ) )["A/B"] );
 			}
 		}
 

@@ -19,6 +19,7 @@ namespace GalroRo.Interior.Tests
 			Assert.Equal( "\ta\r\n\r\n\tb", Format.BlockIndent( "a\r\n\r\nb" ) );
 			Assert.Equal( "a\r\n\tb", Format.BlockOutdent( "\ta\r\n\t\tb" ) );
 			Assert.Equal( "word_2", Format.ExtractWord( "say word_2 now", 6, new[] { '_' } ) );
+			Assert.Equal( "now", Format.ExtractWord( "say now", 9, null ) );
 			Assert.Equal( "a\r\nb\r\nc\r\nd", Format.RepairCRFormat( "a\nb\rc\r\nd" ) );
 		}
 

@@ -96,6 +96,23 @@ namespace GalroRo.Interior.Tests
 		}
 
 		[Fact]
+		public void JobQueueRunsAJobAddedWhileItStopsItself()
+		{
+			ThreadJobQueue tjqQueue = new ThreadJobQueue();
+			ThreadJobQueue.JobMonitor jmLate = null;
+			tjqQueue.Stopped += ( objSender, e ) => { if( jmLate == null ) jmLate = tjqQueue.AddJob( ( jeJob, objState, bExiting ) => { }, "late", null ); };
+			try
+			{
+				tjqQueue.AddJob( ( jeJob, objState, bExiting ) => { }, "first", null );
+				Assert.True( WaitFor( () => jmLate != null && jmLate.IsFinished() ) );
+			}
+			finally
+			{
+				tjqQueue.Dispose();
+			}
+		}
+
+		[Fact]
 		public void ServiceRegistrySharesOneInstanceUntilLastRelease()
 		{
 			string strName = "A" + Guid.NewGuid().ToString( "N" );
@@ -138,6 +155,20 @@ namespace GalroRo.Interior.Tests
 				Assert.Equal( intCount, lstCalls.Count );
 				Assert.True( lstCalls[1] - lstCalls[0] >= 140 && lstCalls[2] - lstCalls[1] >= 140, string.Join( ",", lstCalls ) );
 			}
+			tcpPoll.Dispose();
+		}
+
+		[Fact]
+		public void PollKeepsRunningAfterNegativeAndLongIntervals()
+		{
+			int intCalls = 0;
+			ThreadCallbackPoll tcpPoll = new ThreadCallbackPoll( tpCaller =>
+				Interlocked.Increment( ref intCalls ) == 1 ? TimeSpan.FromMilliseconds( -5 ) : TimeSpan.FromDays( 30 ) );
+			Assert.True( tcpPoll.Start() );
+			Assert.True( WaitFor( () => intCalls == 2 ) );
+			Thread.Sleep( 300 );
+			Assert.True( tcpPoll.Running );
+			tcpPoll.Stop();
 			tcpPoll.Dispose();
 		}
 

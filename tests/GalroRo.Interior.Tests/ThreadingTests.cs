@@ -193,6 +193,24 @@ namespace GalroRo.Interior.Tests
 		}
 
 		[Fact]
+		public void ScheduleKeepsATaskWithALongRunLimit()
+		{
+			Schedule<Blocker, ExecutorPool<Blocker>> sPool = new Schedule<Blocker, ExecutorPool<Blocker>>();
+			Blocker bLong = new Blocker();
+			sPool.Start();
+			try
+			{
+				sPool.Add( new SchedulePulse( TimeSpan.FromMilliseconds( 100 ) ), TimeSpan.FromDays( 30 ), bLong );
+				Assert.True( WaitFor( () => bLong.Running ) );
+				Assert.False( bLong.Abandoned.WaitOne( 1000 ) );
+			}
+			finally
+			{
+				sPool.Stop();
+			}
+		}
+
+		[Fact]
 		public void SchedulesComputeTheirNextRun()
 		{
 			DateTime dtNow = DateTime.Now;

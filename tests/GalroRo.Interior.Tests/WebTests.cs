@@ -38,6 +38,7 @@ namespace GalroRo.Interior.Tests
 			Assert.Equal( "https://example.org/", URLUtility.ParseURL( "https://example.org" ).AbsoluteUri );
 			Assert.Equal( "http://127.0.0.1/img/a.png", URLUtility.MakeFullURL( "http://127.0.0.1/dir/page.html", "../img/a.png" ) );
 			Assert.Equal( "http://127.0.0.1/p?x=1", URLUtility.MakeFullURL( "http://127.0.0.1/p?a=2", "?x=1" ) );
+			Assert.Equal( "http://127.0.0.1/img/x.png", URLUtility.MakeFullURL( "http://127.0.0.1/dir/page.html", "/img/x.png" ) );
 			Assert.Equal( "http://other.example/x", URLUtility.MakeFullURL( "http://127.0.0.1/p", "http://other.example/x" ) );
 			Assert.True( URLUtility.IsValidURL( "https://127.0.0.1/x" ) );
 			Assert.False( URLUtility.IsValidURL( "ftp://127.0.0.1/x" ) );
@@ -146,6 +147,9 @@ namespace GalroRo.Interior.Tests
 				string strMissing = tdDir.File( "missing.bin" );
 				Assert.Throws<WebException>( () => rfaFetch.Fetch( lhsServer.Prefix + "missing", new ResultFile( strMissing ) ) );
 				Assert.False( File.Exists( strMissing ) );
+				string strRefused = tdDir.File( "refused.bin" );
+				Assert.Throws<UriFormatException>( () => rfaFetch.Fetch( "data.bin", new ResultFile( strRefused ) ) );
+				Assert.False( File.Exists( strRefused ) );
 
 				// Two downloads aborted mid-body must not hold their connections.
 				lhsServer.Handle( "/stall", hlcContext =>

@@ -222,9 +222,10 @@ namespace GalroRo.Interior.Text.Common
 
 			char c;
 			int nStart = nStartPos;
-			int nEnd = nStartPos;
+			// A start position past the end scans back from the last character and ends the
+			// word at the end of the text.
+			int nEnd = Math.Min( strInput.Length, nStartPos );
 			
-			// A start position past the end scans back from the last character.
 			nStart = Math.Min( strInput.Length - 1, nStart);
 			// Find start of word.
 			for (; nStart >= 0; nStart--)

@@ -73,9 +73,8 @@ namespace GalroRo.Interior.Threading.Model {
             else {
                 DateTime dtAbandon = m_dtLastStart + m_tsMaxRunTime;
                 // Worked example: a last start of 10:00:00 with a 30 s limit, checked at 10:00:20,
-                // returns 10000. After 10:00:30 the result is negative. A limit longer than about
-                // 24.8 days overflows the int cast.
-                return ( int ) ( dtAbandon - DateTime.Now ).TotalMilliseconds;
+                // returns 10000. After 10:00:30 the result is negative.
+                return ( int ) Math.Min( Int32.MaxValue, ( dtAbandon - DateTime.Now ).TotalMilliseconds );
             }
         }
         /// <summary>

@@ -181,7 +181,17 @@ namespace GalroRo.Interior.WEB.Resource
 			{//throws
 				m_resPage = resPage;
 
-				m_uriFetch = new Uri(strURL);
+				try
+				{
+					m_uriFetch = new Uri(strURL);
+				}
+				catch
+				{
+					// A refused URL ends the result as the blocking fetch does, so no file is
+					// left behind.
+					m_resPage.DownloadErrored();
+					throw;
+				}
 				m_resPage.RequestURL = m_uriFetch.AbsoluteUri;
 
 				m_acbGetResponse = new AsyncCallback(GetResponseCallback);
