@@ -122,15 +122,19 @@ namespace GalroRo.Interior.ThreadingOld
 		protected override int OnIdle()
 		{
 			// Returning 100 keeps the poll going while work remains; once the queue is empty the
-			// thread stops itself and AddJob restarts it on the next push.
-			if (Request_Count() > 0)
-			{	// If some jobs to process then continue
-				return 100;
-			}
-			else
-			{	// Otherwise stop the thread till the next job request
-				this.Thread_Stop();
-				return 0;
+			// thread stops itself and AddJob restarts it on the next push. The check and the stop
+			// share AddJob's lock, so no job is pushed between them and dropped by the stop.
+			lock (this.SyncObject)
+			{
+				if (Request_Count() > 0)
+				{	// If some jobs to process then continue
+					return 100;
+				}
+				else
+				{	// Otherwise stop the thread till the next job request
+					this.Thread_Stop();
+					return 0;
+				}
 			}
 		}
 
