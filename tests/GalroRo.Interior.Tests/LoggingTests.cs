@@ -62,6 +62,8 @@ namespace GalroRo.Interior.Tests
 				mbMessage.Write( "part " );
 				mbMessage.Write( 2 );
 				Logging.Logging.WriteInformation( mbMessage );
+				Logging.Logging.Write( "plain" );
+				Logging.Logging.Write( "plain", "Cat", AdditionalInfo.None );
 
 				Logging.Logging.MasterFilter = MessageType.Error;
 				Logging.Logging.WriteWarning( "hidden" );
@@ -77,29 +79,8 @@ namespace GalroRo.Interior.Tests
 			Assert.Equal( new[] { "Information Cat: info", "Activity : busy", "Warning : careful" }, rsAll.Lines.Take( 3 ).ToArray() );
 			Assert.StartsWith( "Error : failed", rsAll.Lines[3] );
 			Assert.Contains( "System.InvalidOperationException: boom", rsAll.Lines[3] );
-			Assert.Equal( new[] { "Information Built: part 2", "Error : shown" }, rsAll.Lines.Skip( 4 ).ToArray() );
+			Assert.Equal( new[] { "Information Built: part 2", "Information : plain", "Information Cat: plain", "Error : shown" }, rsAll.Lines.Skip( 4 ).ToArray() );
 			Assert.Equal( new[] { "Warning : careful", "Error : failed", "Error : shown" }, rsErrors.Lines.Select( s => s.Split( '\n' )[0].TrimEnd() ).ToArray() );
-		}
-
-		[Fact]
-		public void PlainMessagesAreInformation()
-		{
-			RecordingSink rsAll = new RecordingSink( MessageType.All );
-			RecordingSink rsErrors = new RecordingSink( MessageType.Error | MessageType.Warning );
-			Logging.Logging.Sinks.Add( rsAll );
-			Logging.Logging.Sinks.Add( rsErrors );
-			try
-			{
-				Logging.Logging.Write( "plain" );
-				Logging.Logging.Write( "plain", "Cat", AdditionalInfo.None );
-			}
-			finally
-			{
-				Logging.Logging.Sinks.Remove( rsAll, true );
-				Logging.Logging.Sinks.Remove( rsErrors, true );
-			}
-			Assert.Equal( new[] { "Information : plain", "Information Cat: plain" }, rsAll.Lines.ToArray() );
-			Assert.Empty( rsErrors.Lines );
 		}
 
 		[Fact]

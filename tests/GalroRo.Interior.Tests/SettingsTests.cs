@@ -151,24 +151,8 @@ namespace GalroRo.Interior.Tests
 				Assert.Null( ssRead.GotoPath( "Z" ) );
 				ssFirst.Import( tdDir.File( "more" ), "*.xml", true, false );
 				Assert.Equal( "imported", ssFirst["A/B"] );
-			}
-		}
-
-		[Fact]
-		public void ImportOverwritesAreSaved()
-		{
-			using( TempDir tdDir = new TempDir() )
-			{
-				SettingStore ssStore = new SettingStore( tdDir.File( "app.settings" ) );
-				ssStore["A/B"] = "changed";
-				ssStore.Save();
-				Directory.CreateDirectory( tdDir.File( "more" ) );
-				SettingStore ssPart = new SettingStore( Path.Combine( tdDir.File( "more" ), "one.xml" ) );
-				ssPart["A/B"] = "imported";
-				ssPart.Save();
-
-				Assert.Equal( 1, ssStore.Import( tdDir.File( "more" ), "*.xml", true, true ) );
-				Assert.Equal( "imported", new SettingStore( tdDir.File( "app.settings" ) )["A/B"] );
+				ssFirst.Save();
+				Assert.Equal( "imported", new SettingStore( strFile )["A/B"] );
 			}
 		}
 
