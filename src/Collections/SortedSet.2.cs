@@ -76,6 +76,8 @@ namespace GalroRo.Interior.Collections
 			Array.Sort(_aoValues, compCurrent);
 
 			_nSize = d.Count;
+			// Of values the comparer finds equal only the last in sorted order is kept, as Add would.
+			for (int i = _nSize - 1; i > 0; i--) if (_compCurrent.Compare(_aoValues[i - 1], _aoValues[i]) == 0) RemoveAt(i - 1);
 		}
 
 
@@ -395,10 +397,9 @@ namespace GalroRo.Interior.Collections
 
 			public override int Capacity
 			{
-				// Only the getter is locked; setting Capacity goes to the wrapper's own empty base
-				// store, not the wrapped set.
 				get { lock (_root) {return _list.Capacity; }
 				}
+				set { lock (_root) { _list.Capacity = value; } }
 			}
 
 

@@ -57,8 +57,8 @@ namespace GalroRo.Interior.Collections
         }
 
         /// <summary>
-        /// Values are copied and sorted once here; duplicates in the dictionary's values are kept,
-        /// since Add is not used.
+        /// Values are copied and sorted once here; of values the comparer finds equal only the
+        /// last in sorted order is kept, as Add would.
         /// </summary>
         public SortedSet(IDictionary d, IComparer m_compCurrent) : this(m_compCurrent, d != null ? d.Count : 0)
         {
@@ -70,6 +70,7 @@ namespace GalroRo.Interior.Collections
             // which matches the one this() installed.
             Array.Sort(this.m_aoValues, m_compCurrent);
             this.m_nSize = d.Count;
+            for (int i = this.m_nSize - 1; i > 0; i--) if (this.m_compCurrent.Compare(this.m_aoValues[i - 1], this.m_aoValues[i]) == 0) this.RemoveAt(i - 1);
         }
 
         #region Methods
@@ -432,6 +433,12 @@ namespace GalroRo.Interior.Collections
                             return this._list.Capacity;
                         }
                     }                    
+                    set
+                    {
+                        lock (this._root) {
+                            this._list.Capacity = value;
+                        }
+                    }
                 }
 
                 public override void Clear()

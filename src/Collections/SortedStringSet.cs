@@ -71,11 +71,12 @@ namespace GalroRo.Interior.Collections
 			{
 				throw new ArgumentNullException("d", "ArgumentNull_Dictionary");
 			}
-			// Copies the dictionary values straight in and sorts them, without removing values
-			// that compare equal.
+			// Copies the dictionary values straight in and sorts them; of values that compare
+			// equal only the last in sorted order is kept, as Add would.
 			d.Values.CopyTo(m_astrValues, 0);
 			Array.Sort(m_astrValues, m_compCurrent);
 			m_nSize = d.Count;
+			for (int i = m_nSize - 1; i > 0; i--) if (m_compCurrent.Compare(m_astrValues[i - 1], m_astrValues[i]) == 0) RemoveAt(i - 1);
 		}
 
 		#endregion
@@ -509,6 +510,13 @@ namespace GalroRo.Interior.Collections
 					lock(_root) 
 					{ 
 						return _list.Capacity; 
+					} 
+				}
+				set 
+				{
+					lock(_root) 
+					{ 
+						_list.Capacity = value; 
 					} 
 				}
 			}

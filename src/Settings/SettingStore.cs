@@ -61,7 +61,7 @@ namespace GalroRo.Interior.Settings
 										do
 											{
 												intBadNum += 1;
-												strNewName = String.Format("{0}\\{1}.setbad{2:000}", Path.GetDirectoryName(_strFileName), Path.GetFileNameWithoutExtension(_strFileName), intBadNum);
+												strNewName = Path.Combine(Path.GetDirectoryName(_strFileName), String.Format("{0}.setbad{1:000}", Path.GetFileNameWithoutExtension(_strFileName), intBadNum));
 											}
 										while (File.Exists(strNewName) && intBadNum < 1000);
 

@@ -19,7 +19,7 @@ namespace GalroRo.Interior.Settings
 
             m_abContainer = m_md5.ComputeHash( System.Text.Encoding.ASCII.GetBytes( InitVector + strKey + StartOfText ) );
             m_abIVector = m_md5.ComputeHash( System.Text.Encoding.ASCII.GetBytes( strKey ) );
-            m_abToEncrypt = System.Text.Encoding.ASCII.GetBytes( strEncrypt );
+            m_abToEncrypt = System.Text.Encoding.UTF8.GetBytes( strEncrypt );
             try
             {
                 ICryptoTransform ictEncrypt= m_tdes.CreateEncryptor( m_abContainer, m_abIVector );
@@ -46,13 +46,13 @@ namespace GalroRo.Interior.Settings
 
                 m_abContainer = m_md5.ComputeHash( System.Text.Encoding.ASCII.GetBytes( InitVector + strKey + StartOfText ) );
                 m_abIVector = m_md5.ComputeHash( System.Text.Encoding.ASCII.GetBytes( strKey ) );
-                m_abEncrypted = System.Convert.FromBase64String( strDecrypt );
                 try
                 {
+                    m_abEncrypted = System.Convert.FromBase64String( strDecrypt );
                     ICryptoTransform ictDecrypt= m_tdes.CreateDecryptor( m_abContainer, m_abIVector );
                     m_abDecrypt = ictDecrypt.TransformFinalBlock( m_abEncrypted, 0, m_abEncrypted.Length );
 
-                    return System.Text.Encoding.ASCII.GetString( m_abDecrypt );
+                    return System.Text.Encoding.UTF8.GetString( m_abDecrypt );
                 }
                 catch( System.Exception )
                 {

@@ -38,6 +38,14 @@ namespace GalroRo.Interior.Tests
 			Collections.SortedSet<int> ssDown = new Collections.SortedSet<int>( new Reverse() );
 			foreach( int intValue in new[] { 5, 3, 9 } ) ssDown.Add( intValue );
 			Assert.Equal( new[] { 9, 5, 3 }, ssDown.Cast<int>().ToArray() );
+
+			Hashtable htValues = new Hashtable { { 1, "b" }, { 2, "a" }, { 3, "b" }, { 4, "B" } };
+			Assert.Equal( 3, new SortedSet( htValues ).Count );
+			Assert.Equal( 3, new Collections.SortedSet<string>( htValues ).Count );
+			SortedStringSet sssValues = new SortedStringSet( htValues, true );
+			Assert.Equal( 2, sssValues.Count );
+			sssValues.Remove( "b" );
+			Assert.Equal( "a", sssValues.ToString() );
 		}
 
 		[Fact]

@@ -158,8 +158,10 @@ namespace GalroRo.Interior.Tests
 				kbBox.AllowDecimal = true;
 				Assert.False( kbBox.Refuses( '-' ) );
 				kbBox.Text = "1.5";
+				kbBox.SelectionStart = 3;
 				Assert.False( kbBox.Refuses( '.' ) );
 				Assert.Equal( "15", kbBox.Text );
+				Assert.Equal( 2, kbBox.SelectionStart );
 				kbBox.Text = "-5";
 				Assert.Equal( Color.Red, kbBox.ForeColor );
 				Assert.True( kbBox.Refuses( '-' ) );

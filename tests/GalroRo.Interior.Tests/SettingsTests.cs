@@ -168,6 +168,19 @@ namespace GalroRo.Interior.Tests
 				Assert.False( File.Exists( strFile ) );
 				Assert.Equal( 0, ssStore.Children.Count );
 				Assert.True( ssStore.IsDirty() );
+
+				string strOldDir = Directory.GetCurrentDirectory();
+				File.WriteAllText( tdDir.File( "bare.settings" ), "<Settings><A>broken" );
+				try
+				{
+					Directory.SetCurrentDirectory( tdDir.Path );
+					new SettingStore( "bare.settings" );
+				}
+				finally
+				{
+					Directory.SetCurrentDirectory( strOldDir );
+				}
+				Assert.True( File.Exists( tdDir.File( "bare.setbad001" ) ) );
 			}
 		}
 
@@ -192,6 +205,7 @@ namespace GalroRo.Interior.Tests
 			Assert.DoesNotContain( "127.0.0.1", strSecret );
 			Assert.Equal( "Domain=http://127.0.0.1/;Path=x", strSecret.Decrypt( "key-1" ) );
 			Assert.Equal( "", strSecret.Decrypt( "key-2" ) );
+			Assert.Equal( "Grüße €", "Grüße €".Encrypt( "key-1" ).Decrypt( "key-1" ) );
 		}
 
 		[Fact]

@@ -57,8 +57,11 @@ namespace GalroRo.Interior.Forms.Controls
 				if (bAllowDecimal && e.KeyChar == '.')	// Decimals are valid
 				{
 					// Removing any existing point before accepting the new one keeps at most one,
-					// so the latest point typed wins.
+					// so the latest point typed wins. The caret keeps its place in the digits, so the
+					// new point lands where it was typed.
+					int intCaret = (Text.IndexOf('.') >= 0 && Text.IndexOf('.') < SelectionStart) ? SelectionStart - 1 : SelectionStart;
 					Text = Text.Replace(".", String.Empty);	// Don't allow more than one
+					SelectionStart = intCaret;
 					bInvalidChar = false;
 				}
 				else if (bAllowNegative && e.KeyChar == '-')	// Negatives are valid
