@@ -265,7 +265,7 @@ namespace GalroRo.Interior.Logging
 
 					Directory.CreateDirectory(strDirectoryPath);
 
-					strFilePath = strDirectoryPath + @"\" + strFileName;
+					strFilePath = Path.Combine(strDirectoryPath, strFileName);
 
 					_lngRotationStamp = Rotation_GetStamp();
 					// Append keeps adding to the same period's file after a restart.
@@ -280,8 +280,10 @@ namespace GalroRo.Interior.Logging
 				catch
 				{
 					// After a failure the writer stays null, so writes are dropped until a later
-					// call manages to open the file.
-					Output_Close();
+					// call manages to open the file. The failed writer is dropped first, so no
+					// closing banner is tried, and a failing close does not escape either.
+					_swOutput = null;
+					try { Output_Close(); } catch { }
 				}
 			}
 

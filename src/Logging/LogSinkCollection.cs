@@ -51,16 +51,18 @@ namespace GalroRo.Interior.Logging {
 			if(mtOut == MessageType.None) { mbMessage.Clear(); return; }
 
 			lock( _objLock ) {
+				AdditionalInfo aiCallerInfo = mbMessage.ExtraInfo;
 				for(int ixSink = 0; ixSink < _lstSinks.Count; ixSink++) {
 					LogSink ls = _lstSinks[ixSink];
 					MessageType mtMatch = ls.MatchMask(mtOut);
 					if(mtMatch != MessageType.None) {
-						// The message's extra info is replaced by each matching sink in turn, so
-						// later sinks receive what earlier ones built.
-						mbMessage.ExtraInfo = ls.MakeExtraInfo(mbMessage.ExtraInfo);
+						// Each sink gets its own info derived from the caller's, as in the string
+						// overload; the caller's is put back after the last sink.
+						mbMessage.ExtraInfo = ls.MakeExtraInfo(aiCallerInfo);
 						ls.WriteMessage(mbMessage, mtMatch);
 					}
 				} // while(ixSink...
+				mbMessage.ExtraInfo = aiCallerInfo;
 
 				// The builder is cleared after all sinks wrote it, so it cannot be reused with the
 				// old text.

@@ -22,8 +22,10 @@ namespace GalroRo.Interior.Tests
 		private class RecordingSink : LogSink
 		{
 			public readonly List<string> Lines = new List<string>();
+			public readonly List<AdditionalInfo> Infos = new List<AdditionalInfo>();
 
 			public RecordingSink( MessageType mtFilter ) : base( mtFilter ) { }
+			public RecordingSink( MessageType mtFilter, AdditionalInfo aiExtraInfo ) : base( mtFilter, aiExtraInfo ) { }
 
 			public override void WriteMessage( string strMessage, string strCategory, MessageType mtOut, AdditionalInfo aiExtraInfo )
 			{
@@ -32,6 +34,7 @@ namespace GalroRo.Interior.Tests
 
 			public override void WriteMessage( MessageBuilder lmMessage, MessageType mtOut )
 			{
+				Infos.Add( lmMessage.ExtraInfo );
 				Logging.Formater.TextFormaterVirtical tfvText = new Logging.Formater.TextFormaterVirtical( new AdditionalInfoProcessor() );
 				tfvText.OpenMessage( lmMessage.Category, AdditionalInfo.None );
 				tfvText.Write( lmMessage );
@@ -86,7 +89,9 @@ namespace GalroRo.Interior.Tests
 		[Fact]
 		public void FilteredBuilderIsClearedForTheNextMessage()
 		{
+			RecordingSink rsStamped = new RecordingSink( MessageType.All, AdditionalInfo.TimeStamp );
 			RecordingSink rsSink = new RecordingSink( MessageType.All );
+			Logging.Logging.Sinks.Add( rsStamped );
 			Logging.Logging.Sinks.Add( rsSink );
 			try
 			{
@@ -101,9 +106,12 @@ namespace GalroRo.Interior.Tests
 			finally
 			{
 				Logging.Logging.MasterFilter = MessageType.All;
+				Logging.Logging.Sinks.Remove( rsStamped, true );
 				Logging.Logging.Sinks.Remove( rsSink, true );
 			}
 			Assert.Equal( new[] { "Information : new" }, rsSink.Lines.ToArray() );
+			Assert.Equal( new[] { AdditionalInfo.TimeStamp }, rsStamped.Infos.ToArray() );
+			Assert.Equal( new[] { AdditionalInfo.None }, rsSink.Infos.ToArray() );
 		}
 
 		[Fact]

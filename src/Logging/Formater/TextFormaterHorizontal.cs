@@ -195,6 +195,8 @@ namespace GalroRo.Interior.Logging.Formater
 				}
 				intIndex++;
 			}
+			// A closing call ends the open line even when its own text is empty.
+			if( bCloseLine ) _LineClose();
         }
 
         //------------------------------------------------------------

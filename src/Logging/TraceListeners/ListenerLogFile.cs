@@ -22,8 +22,7 @@ namespace GalroRo.Interior.Logging.TraceListeners
 		public ListenerLogFile(LogFile lfOutput)
 		{
 			_lfOutput = lfOutput;
-			// Makes the base class call WriteIndent before the next write, which copies the indent
-			// level.
+			// The writers below call WriteIndent themselves, which copies the indent level.
 			NeedIndent = true;
 		}
 
@@ -34,7 +33,8 @@ namespace GalroRo.Interior.Logging.TraceListeners
 
 		public override bool IsThreadSafe
 		{
-			get { return true; }
+			// The shared formatter takes no lock, so Trace locks this listener around each call.
+			get { return false; }
 		}
 
 		#endregion
@@ -47,16 +47,19 @@ namespace GalroRo.Interior.Logging.TraceListeners
 		/// </summary>
 		public override void Write(string message)
 		{
+			WriteIndent();
 			_tfsFormater.Write(message);
 		}
 
 		public override void Write(string message, string category)
 		{
+			WriteIndent();
 			_tfsFormater.Write(message, category);
 		}
 
 		public override void WriteLine(string message)
 		{
+			WriteIndent();
 			_tfsFormater.WriteLine(message);
 
 			// The formatter is passed whole, so the log file reads the whole buffered line.

@@ -78,6 +78,8 @@ namespace GalroRo.Interior.Logging.TraceListeners
 				}
 				intIndex++;
 			}
+			// A closing call ends the open line even when its own text is empty.
+			if( bCloseLine ) _LineClose();
         }
 
         private bool _LineOpen( bool bStamp, string strCategory )
