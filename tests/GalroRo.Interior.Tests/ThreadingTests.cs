@@ -278,11 +278,14 @@ namespace GalroRo.Interior.Tests
 			Assert.False( imWorker.IsExecuting() );
 
 			MonitorInline miFailing = new MonitorInline();
-			((IMonitor)miFailing).Abandon( new TimeoutException( "late" ) );
+			((IMonitor)miFailing).UpdateError( new TimeoutException( "late" ) );
+			Assert.True( ((IMonitor)miFailing).IsExecuting() );
+			((IMonitor)miFailing).Abandon( new TimeoutException( "given up" ) );
 			((IMonitor)miFailing).Abandon( new InvalidOperationException( "ignored" ) );
 			Assert.Equal( TaskStatus.Error, miFailing.Status );
 			Assert.Equal( "late", miFailing.Error.Message );
 			Assert.False( miFailing.CompletedSucssfully() );
+			Assert.False( ((IMonitor)miFailing).IsExecuting() );
 		}
 
 		[Fact]

@@ -251,8 +251,7 @@ namespace GalroRo.Interior.Threading.Executor {
         #endregion
         #region Support Methods
         private static int GetNextWorkerID() {
-            int intNext = s_intLastID;
-            s_intLastID++;
+            int intNext = System.Threading.Interlocked.Increment(ref s_intLastID) - 1;
             return intNext;
         }
         #endregion

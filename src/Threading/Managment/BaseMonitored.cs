@@ -222,16 +222,17 @@ namespace GalroRo.Interior.Threading.Managment
 		#region Private Utils /////////////////////////////////////////////////
 
 		/// <summary>
-		/// Sets Error status only for the first error; later errors change nothing.
+		/// Sets Error status once, keeping the first error, even one UpdateError recorded; later
+		/// errors change nothing.
 		/// </summary>
 		protected void SetErrorStatus(Exception expError)
 		{
 			lock(m_objLock)
 			{
-				if(m_expError == null)
+				if(m_stStatus != TaskStatus.Error)
 				{
 					m_stStatus = TaskStatus.Error;
-					m_expError = expError;
+					if(m_expError == null) m_expError = expError;
 					m_dtLastChange = System.DateTime.Now;
 				}
 			}

@@ -55,8 +55,8 @@ namespace GalroRo.Interior.Threading.Model {
 			sb.Append('\t', intIndent + 1);
 			sb.Append("Repeat Interval:");
 			sb.Append('\t');
-			// Days are not shown, so an interval of 1 day 2 hours prints as 02:00:00.
-			sb.AppendFormat("{0:00}:{1:00}:{2:00}", m_tsRepeatInterval.Hours, m_tsRepeatInterval.Minutes, m_tsRepeatInterval.Seconds);
+			// Whole days count into the hours, so an interval of 1 day 2 hours prints as 26:00:00.
+			sb.AppendFormat("{0:00}:{1:00}:{2:00}", (int)m_tsRepeatInterval.TotalHours, m_tsRepeatInterval.Minutes, m_tsRepeatInterval.Seconds);
 			sb.AppendLine();
 
 			return sb.ToString();

@@ -64,13 +64,13 @@ namespace GalroRo.Interior.Threading.Specialised
 			// stays true after a failed run.
 			try
 			{
-				m_bRunning = true;
+				lock (m_objLock) m_bRunning = true;
 
 				m_delStatusCallback( this );
 			}
 			finally
 			{
-				m_bRunning = false;
+				lock (m_objLock) m_bRunning = false;
 			}
 		}
 

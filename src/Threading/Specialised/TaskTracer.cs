@@ -41,8 +41,7 @@ namespace GalroRo.Interior.Threading.Specialised
 
         private static Int32 GetNextID()
         {
-            s_intTaskID++;
-            return s_intTaskID;
+            return Interlocked.Increment(ref s_intTaskID);
         }
 
         #endregion
