@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Threading;
 
 namespace GalroRo.Interior.ThreadingOld
 {
@@ -29,11 +30,12 @@ namespace GalroRo.Interior.ThreadingOld
 
 			public int IncUsage()
 			{
-				// The first user constructs and starts the service.
+				// The first user constructs and starts the service; one that fails to start is
+				// disposed again.
 				if(nInstCount == 0)
 				{
 					Construct();
-					isService.Start();
+					try { isService.Start(); } catch { Destruct(); throw; }
 				}
 
 				nInstCount++;
@@ -145,10 +147,11 @@ namespace GalroRo.Interior.ThreadingOld
 		{
 			get
 			{
-				// Lazy creation without a lock.
+				// Lazy creation without a lock; when two threads race, only the first manager
+				// stored is kept.
 				if(manSystem == null)
 				{
-					manSystem = new ManagerInternal();
+					Interlocked.CompareExchange(ref manSystem, new ManagerInternal(), null);
 				}
 				
 				return manSystem;

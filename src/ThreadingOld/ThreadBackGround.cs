@@ -871,11 +871,12 @@ namespace GalroRo.Interior.ThreadingOld
 
 			// Clears the queue and the thread reference, so a later Thread_Start creates a new
 			// thread. A request pushed after this worker stopped itself found it still alive and
-			// started nothing, so a new worker runs it instead.
+			// started nothing, so a new worker runs it instead. After a restart the state belongs
+			// to the new worker and is left alone.
 			lock( m_objLock )
 				if( m_thrWorker == Thread.CurrentThread && m_alRequests != null && m_alRequests.Count > 0 )
 					_StartThread();
-				else
+				else if( m_thrWorker == Thread.CurrentThread )
 					_ResetState();
 		}
 		//_______________________________________________________________________

@@ -115,7 +115,7 @@ namespace GalroRo.Interior.ThreadingOld
 					nLeftToWait= nExitTick - DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
 				}
 
-				return( nLeftToWait > 0 );
+				return( stsCheck != m_stsRequired );
 			}
 		}
 
@@ -140,7 +140,7 @@ namespace GalroRo.Interior.ThreadingOld
 					nLeftToWait= nExitTick - DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
 				}
 
-				return( nLeftToWait > 0 );
+				return( m_stsThread == m_stsRequired );
 			}
 		}
 

@@ -601,10 +601,11 @@ namespace GalroRo.Interior.ThreadingOld
 			}
 
 			/// <summary>
-			/// Cancelling does not remove the job from the queue; it only marks the state.
+			/// Cancelling does not remove the job from the queue; it only marks the state. A job
+			/// that already finished, and the EmptyJob placeholder, keep their state.
 			/// </summary>
 			internal void _CancelJob()
-			{ lock (this.m_objLock) { AdvanceStatus(JobStatus.Cancelled); } }
+			{ if (this.m_tjqOwner == null) return; lock (this.m_objLock) { if (m_jsState < JobStatus.Complete) AdvanceStatus(JobStatus.Cancelled); } }
 
 			/// <summary>
 			/// States move strictly forward in JobStatus declaration order, so a later state can

@@ -19,6 +19,7 @@ namespace GalroRo.Interior.Tests
 		{
 			public void Start() { Thread_Start(); }
 			public void Stop() { Thread_Stop(); }
+			public bool Restart() { return Thread_Restart(); }
 			public void Hold() { Thread_Hold(); }
 			public void Release() { Thread_Release(); }
 			public Status Status { get { return Thread_Status; } }
@@ -65,6 +66,8 @@ namespace GalroRo.Interior.Tests
 				Assert.Equal( GalroRo.Interior.Threading.Managment.TaskStatus.Complete, jmDone.Status );
 				Assert.Equal( "done", jmDone.StatusMessage );
 				Assert.Equal( 2, jmDone.ProgressPosition );
+				jmDone.Cancel();
+				Assert.True( jmDone.IsComplete() );
 
 				ThreadJobQueue.JobMonitor jmFailed = tjqQueue.AddJob( ( jeJob, objState, bExiting ) => { throw new InvalidOperationException( "job failed" ); }, "fail", null );
 				Assert.True( WaitFor( () => jmFailed.IsFinished() ) );
@@ -184,6 +187,26 @@ namespace GalroRo.Interior.Tests
 					hThread.Hold();
 					Assert.Equal( Status.OnHold, hThread.Status );
 					hThread.Release();
+					Assert.Equal( Status.Started, hThread.Status );
+				}
+			}
+			finally
+			{
+				hThread.Stop();
+			}
+		}
+
+		[Fact]
+		public void RestartLeavesTheNewWorkerRunning()
+		{
+			Holdable hThread = new Holdable();
+			hThread.Start();
+			try
+			{
+				for( int intRound = 0; intRound < 100; intRound++ )
+				{
+					Assert.True( hThread.Restart() );
+					Thread.Sleep( 20 );
 					Assert.Equal( Status.Started, hThread.Status );
 				}
 			}
