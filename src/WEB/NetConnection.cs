@@ -115,8 +115,8 @@ namespace GalroRo.Interior.WEB
 
 			string[] strHosts = { "www.google.com", "www.microsoft.com", "www.vendor.example" };
 
-			// Any ping exception, such as a name that cannot be resolved, ends the whole check.
-			// The result is then false unless an earlier host already answered.
+			// A host whose ping throws, such as a name that cannot be resolved, is skipped and the
+			// next one is tried.
 			try
 			{
 				// Create the ping sender
@@ -128,7 +128,9 @@ namespace GalroRo.Interior.WEB
 					foreach( string strHost in strHosts )
 					{
 						// Ping Internet IP to see they are online (300 millisecond timeout)
-						PingReply preply = pinger.Send( strHost, 300 );
+						PingReply preply;
+						try { preply = pinger.Send( strHost, 300 ); }
+						catch( PingException e ) { Trace.WriteLine( e.Message ); continue; }
 						// Check the response
 						if( preply.Status == IPStatus.Success )
 						{

@@ -86,8 +86,8 @@ namespace GalroRo.Interior.WEB
 									//Create a URL from the host's URL
 									Uri uriHostURL = new Uri(strHostPageURL);
 
-									//if the host's URL contains variables, remove that from our URL and add the variables from "strUrl"
-									return strHostPageURL.Remove(strHostPageURL.Length - uriHostURL.Query.Length) + strURL;
+									//if the host's URL contains variables or a fragment, remove them from our URL and add the variables from "strUrl"
+									return strHostPageURL.Substring(0, strHostPageURL.Length - uriHostURL.Query.Length - uriHostURL.Fragment.Length) + strURL;
 								}
 							else
 								{

@@ -38,6 +38,7 @@ namespace GalroRo.Interior.Tests
 			Assert.Equal( "https://example.org/", URLUtility.ParseURL( "https://example.org" ).AbsoluteUri );
 			Assert.Equal( "http://127.0.0.1/img/a.png", URLUtility.MakeFullURL( "http://127.0.0.1/dir/page.html", "../img/a.png" ) );
 			Assert.Equal( "http://127.0.0.1/p?x=1", URLUtility.MakeFullURL( "http://127.0.0.1/p?a=2", "?x=1" ) );
+			Assert.Equal( "http://127.0.0.1/p?x=1", URLUtility.MakeFullURL( "http://127.0.0.1/p", "?x=1" ) );
 			Assert.Equal( "http://127.0.0.1/img/x.png", URLUtility.MakeFullURL( "http://127.0.0.1/dir/page.html", "/img/x.png" ) );
 			Assert.Equal( "http://other.example/x", URLUtility.MakeFullURL( "http://127.0.0.1/p", "http://other.example/x" ) );
 			Assert.True( URLUtility.IsValidURL( "https://127.0.0.1/x" ) );
@@ -80,6 +81,11 @@ namespace GalroRo.Interior.Tests
 			lstEvents.Clear();
 			pheEvents.ProcessPage( "only text" );
 			Assert.Equal( new[] { "begin", "text only text", "end" }, lstEvents.ToArray() );
+
+			string strLastTag = null;
+			pheEvents.EnterTag += ( objSender, toTag ) => strLastTag = toTag.TagText;
+			pheEvents.ProcessPage( "cut <img src=x" );
+			Assert.Equal( "<img src=x", strLastTag );
 		}
 
 		[Fact]

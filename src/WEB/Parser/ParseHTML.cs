@@ -281,8 +281,8 @@ namespace GalroRo.Interior.WEB.Parser
 
 					awpWords[2].EndOffset = intOffset;
 
-					// Skip over the Tag Close ">"
-					intOffset++;
+					// Skip over the Tag Close ">"; a page that ends inside the tag has none.
+					if (intOffset < intLength) intOffset++;
 
 					awpWords[0].EndOffset = intOffset;
 
@@ -767,9 +767,10 @@ namespace GalroRo.Interior.WEB.Parser
 					// Parse the full string object as it is indexed
 					try
 					{
-						// Enum.Parse also accepts numeric strings, so a digit-only name like "<5>"
-						// becomes the TagID with that number.
+						// Enum.Parse also accepts numeric strings; a name like "<5>" that does not
+						// start with a letter is no tag name and stays unknown.
 						tiValue = (TagID)System.Enum.Parse(typeof(TagID), strName, true);
+						if (!char.IsLetter(strName, 0)) tiValue = m_enumMissing;
 					}
 					catch(System.ArgumentException)
 					{

@@ -236,11 +236,11 @@ namespace GalroRo.Interior.WEB.Resource
 				BeginWEBRequest();
 				lock(m_objLock)
 				{
-					// Waits with a 500 ms timeout so a missed pulse only delays the check rather
-					// than hanging.
+					// The request's own time-outs do not hold for asynchronous calls, so a wait
+					// that sees no data for the whole time-out ends the fetch. Each read pulses.
 					while(!m_bComplete)
 					{
-						Monitor.Wait(m_objLock, 500);
+						if(!Monitor.Wait(m_objLock, m_nTimeOut * 1000)) CompleteOperation(new WebException("The operation has timed out.", WebExceptionStatus.Timeout));
 					}
 
 					if(m_expError == null)
@@ -259,11 +259,10 @@ namespace GalroRo.Interior.WEB.Resource
 
 			public void Abort()
 			{//throws
-				// Disposes the result before taking the lock, so a callback holding the lock may
-				// still append to it.
-				m_resPage.Dispose();
+				// Disposes the result under the lock, so no callback is still appending to it.
 				lock(m_objLock)
 				{
+					m_resPage.Dispose();
 					CompleteOperation(new Exception("Request aborted."));
 				}
 			}
@@ -345,6 +344,7 @@ namespace GalroRo.Interior.WEB.Resource
 								// Appends only nRead bytes; the rest of the 1024-byte buffer is
 								// stale.
 								m_resPage.AppendData(m_abReadBuffer, nRead);
+								Monitor.Pulse(m_objLock);
 
 								m_stmResponse.BeginRead(m_abReadBuffer, 0, BUFFER_SIZE, m_acbRead, this);
 							}

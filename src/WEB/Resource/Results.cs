@@ -43,13 +43,14 @@ namespace GalroRo.Interior.WEB.Resource
 					}
 
 				/// <summary>
-				/// POinter to the result in the internal buffer
+				/// POinter to the result in the internal buffer; null once the download errored or
+				/// the result was disposed.
 				/// </summary>
 				public String Page
 					{
 						get
 							{
-								return m_sbBuffer.ToString();
+								return (m_sbBuffer != null) ? m_sbBuffer.ToString() : null;
 							}
 					}
 
