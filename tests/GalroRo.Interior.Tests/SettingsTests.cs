@@ -169,18 +169,18 @@ namespace GalroRo.Interior.Tests
 				Assert.Equal( 0, ssStore.Children.Count );
 				Assert.True( ssStore.IsDirty() );
 
-				string strOldDir = Directory.GetCurrentDirectory();
-				File.WriteAllText( tdDir.File( "bare.settings" ), "<Settings><A>broken" );
+				string strBare = "bare" + Guid.NewGuid().ToString( "N" );
+				File.WriteAllText( strBare + ".settings", "<Settings><A>broken" );
 				try
 				{
-					Directory.SetCurrentDirectory( tdDir.Path );
-					new SettingStore( "bare.settings" );
+					new SettingStore( strBare + ".settings" );
+					Assert.True( File.Exists( strBare + ".setbad001" ) );
 				}
 				finally
 				{
-					Directory.SetCurrentDirectory( strOldDir );
+					File.Delete( strBare + ".settings" );
+					File.Delete( strBare + ".setbad001" );
 				}
-				Assert.True( File.Exists( tdDir.File( "bare.setbad001" ) ) );
 			}
 		}
 
