@@ -874,10 +874,11 @@ namespace GalroRo.Interior.ThreadingOld
 			// started nothing, so a new worker runs it instead. After a restart the state belongs
 			// to the new worker and is left alone.
 			lock( m_objLock )
-				if( m_thrWorker == Thread.CurrentThread && m_alRequests != null && m_alRequests.Count > 0 )
-					_StartThread();
-				else if( m_thrWorker == Thread.CurrentThread )
-					_ResetState();
+				if( m_thrWorker == Thread.CurrentThread )
+					if( m_alRequests != null && m_alRequests.Count > 0 )
+						_StartThread();
+					else
+						_ResetState();
 		}
 		//_______________________________________________________________________
 		private bool _EnsureThread()
