@@ -51,8 +51,6 @@ namespace GalroRo.Interior.DesktopApp
         {
             Setting sCurent = ssSettings.AddPath(strPath);
 
-            // Clearing first removes values no longer written, such as a replace entry saved
-            // earlier when bIncReplace is now false.
             sCurent.Children.Clear();
 
             sCurent["Margins\\Top"] = pdSource.DefaultPageSettings.Margins.Top;
@@ -88,6 +86,8 @@ namespace GalroRo.Interior.DesktopApp
         {
             Setting sCurent = ssSettings.AddPath(strPath);
 
+            // Clearing first removes values no longer written, such as a replace entry saved
+            // earlier when bIncReplace is now false.
             sCurent.Children.Clear();
 
             sCurent.StringArrayWrite("FindWhatMRU", srdSearchReplace.FindWhatMRU.Split('\0'), '\n');

@@ -19,10 +19,10 @@ namespace GalroRo.Interior.DesktopApp
 
         TraceLevel tlLevel;
 
-        public DiagnosticSwitch (SettingStore lsSource)
+        public DiagnosticSwitch (SettingStore ssSource)
         {
             // A missing setting gives 0, which is Off.
-            tlLevel = (TraceLevel)lsSource.GetValue<int>(@"Application\Diagnostics\TraceLevel", 0);
+            tlLevel = (TraceLevel)ssSource.GetValue<int>(@"Application\Diagnostics\TraceLevel", 0);
         }
 
         public TraceLevel Level { get { return this.tlLevel; } }

@@ -9,7 +9,7 @@ namespace GalroRo.Interior.Settings
         /// node. Doubled separators give an empty segment name, and an empty path gives one segment
         /// named "".
         /// </summary>
-        private static readonly char[] s_scSplit = new[] { '\\', '/' };
+        private static readonly char[] s_achSplit = new[] { '\\', '/' };
 
         private readonly SettingCollection _scOwner;
 
@@ -243,7 +243,7 @@ namespace GalroRo.Interior.Settings
         {
             Setting setCur = this;
             // Unlike AddPath, this stops at the first missing segment and returns null.
-            string[] arPath = strPath.Split(s_scSplit);
+            string[] arPath = strPath.Split(s_achSplit);
 
             for (int i = 0; i < arPath.Length; i++)
             {
@@ -269,7 +269,7 @@ namespace GalroRo.Interior.Settings
         public Setting AddPath(string strPath)
         {
             Setting setCur = this;
-            string[] arPath = strPath.Split(s_scSplit);
+            string[] arPath = strPath.Split(s_achSplit);
 
             for (int i = 0; i < arPath.Length; i++)
             {

@@ -29,7 +29,7 @@ namespace GalroRo.Interior.Settings {
         /// <summary>
         /// Gets a setting based on the path provided.
         /// </summary>
-        /// <param name="strPath">Dot separated path.</param>
+        /// <param name="strPath">Backslash or slash separated path.</param>
         /// <returns>The Setting</returns>
         public Setting this[ string strPath ] {
             get {

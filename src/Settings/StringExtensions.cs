@@ -7,25 +7,25 @@ namespace GalroRo.Interior.Settings
     //*****************************************************************
     public static class StringExtensions
     {
-        private const string InitVector= "<salt-prefix>";
-        private const string StartOfText= "<salt-suffix>";
+        private const string SaltPrefix= "<salt-prefix>";
+        private const string SaltSuffix= "<salt-suffix>";
 
         public static string Encrypt( this string strEncrypt, string strKey )
         {
-            byte[] m_abContainer, m_abIVector, m_abEncrypted, m_abToEncrypt;
-            MD5 m_md5= new MD5CryptoServiceProvider();
-            TripleDESCryptoServiceProvider m_tdes= new TripleDESCryptoServiceProvider();
+            byte[] abKey, abIVector, abEncrypted, abToEncrypt;
+            MD5 md5Hash= new MD5CryptoServiceProvider();
+            TripleDESCryptoServiceProvider tdesCipher= new TripleDESCryptoServiceProvider();
 
 
-            m_abContainer = m_md5.ComputeHash( System.Text.Encoding.ASCII.GetBytes( InitVector + strKey + StartOfText ) );
-            m_abIVector = m_md5.ComputeHash( System.Text.Encoding.ASCII.GetBytes( strKey ) );
-            m_abToEncrypt = System.Text.Encoding.UTF8.GetBytes( strEncrypt );
+            abKey = md5Hash.ComputeHash( System.Text.Encoding.ASCII.GetBytes( SaltPrefix + strKey + SaltSuffix ) );
+            abIVector = md5Hash.ComputeHash( System.Text.Encoding.ASCII.GetBytes( strKey ) );
+            abToEncrypt = System.Text.Encoding.UTF8.GetBytes( strEncrypt );
             try
             {
-                ICryptoTransform ictEncrypt= m_tdes.CreateEncryptor( m_abContainer, m_abIVector );
-                m_abEncrypted = ictEncrypt.TransformFinalBlock( m_abToEncrypt, 0, m_abToEncrypt.Length );
+                ICryptoTransform ictEncrypt= tdesCipher.CreateEncryptor( abKey, abIVector );
+                abEncrypted = ictEncrypt.TransformFinalBlock( abToEncrypt, 0, abToEncrypt.Length );
 
-                return System.Convert.ToBase64String( m_abEncrypted );
+                return System.Convert.ToBase64String( abEncrypted );
             }
             catch( System.Exception )
             {
@@ -35,24 +35,24 @@ namespace GalroRo.Interior.Settings
 
         public static string Decrypt( this string strDecrypt, string strKey )
         {
-            byte[] m_abContainer, m_abIVector, m_abDecrypt, m_abEncrypted;
-            MD5 m_md5;
-            TripleDESCryptoServiceProvider m_tdes;
+            byte[] abKey, abIVector, abDecrypted, abEncrypted;
+            MD5 md5Hash;
+            TripleDESCryptoServiceProvider tdesCipher;
 
             if( !string.IsNullOrEmpty( strKey ) && !string.IsNullOrEmpty( strDecrypt ) )
             {
-                m_md5 = new MD5CryptoServiceProvider();
-                m_tdes = new TripleDESCryptoServiceProvider();
+                md5Hash = new MD5CryptoServiceProvider();
+                tdesCipher = new TripleDESCryptoServiceProvider();
 
-                m_abContainer = m_md5.ComputeHash( System.Text.Encoding.ASCII.GetBytes( InitVector + strKey + StartOfText ) );
-                m_abIVector = m_md5.ComputeHash( System.Text.Encoding.ASCII.GetBytes( strKey ) );
+                abKey = md5Hash.ComputeHash( System.Text.Encoding.ASCII.GetBytes( SaltPrefix + strKey + SaltSuffix ) );
+                abIVector = md5Hash.ComputeHash( System.Text.Encoding.ASCII.GetBytes( strKey ) );
                 try
                 {
-                    m_abEncrypted = System.Convert.FromBase64String( strDecrypt );
-                    ICryptoTransform ictDecrypt= m_tdes.CreateDecryptor( m_abContainer, m_abIVector );
-                    m_abDecrypt = ictDecrypt.TransformFinalBlock( m_abEncrypted, 0, m_abEncrypted.Length );
+                    abEncrypted = System.Convert.FromBase64String( strDecrypt );
+                    ICryptoTransform ictDecrypt= tdesCipher.CreateDecryptor( abKey, abIVector );
+                    abDecrypted = ictDecrypt.TransformFinalBlock( abEncrypted, 0, abEncrypted.Length );
 
-                    return System.Text.Encoding.UTF8.GetString( m_abDecrypt );
+                    return System.Text.Encoding.UTF8.GetString( abDecrypted );
                 }
                 catch( System.Exception )
                 {
