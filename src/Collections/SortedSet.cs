@@ -40,14 +40,14 @@ namespace GalroRo.Interior.Collections
         /// <summary>
         /// A null comparer keeps Comparer.Default.
         /// </summary>
-        public SortedSet(IComparer m_compCurrent) : this()
+        public SortedSet(IComparer compCurrent) : this()
         {
-            if (m_compCurrent != null) {
-                this.m_compCurrent = m_compCurrent;
+            if (compCurrent != null) {
+                this.m_compCurrent = compCurrent;
             }
         }
 
-        public SortedSet(IComparer m_compCurrent, int capacity) : this(m_compCurrent)
+        public SortedSet(IComparer compCurrent, int capacity) : this(compCurrent)
         {
             this.Capacity = capacity;
         }
@@ -60,15 +60,15 @@ namespace GalroRo.Interior.Collections
         /// Values are copied and sorted once here; of values the comparer finds equal only the
         /// last in sorted order is kept, as Add would.
         /// </summary>
-        public SortedSet(IDictionary d, IComparer m_compCurrent) : this(m_compCurrent, d != null ? d.Count : 0)
+        public SortedSet(IDictionary d, IComparer compCurrent) : this(compCurrent, d != null ? d.Count : 0)
         {
             if (d == null) {
                 throw new ArgumentNullException("d", "ArgumentNull_Dictionary");
             }
             d.Values.CopyTo(this.m_aoValues, 0);
-            // Sort m_compCurrent as passed; when it is null Array.Sort uses the default comparer,
+            // Sort with compCurrent as passed; when it is null Array.Sort uses the default comparer,
             // which matches the one this() installed.
-            Array.Sort(this.m_aoValues, m_compCurrent);
+            Array.Sort(this.m_aoValues, compCurrent);
             this.m_nSize = d.Count;
             for (int i = this.m_nSize - 1; i > 0; i--) if (this.m_compCurrent.Compare(this.m_aoValues[i - 1], this.m_aoValues[i]) == 0) this.RemoveAt(i - 1);
         }
@@ -142,12 +142,12 @@ namespace GalroRo.Interior.Collections
             /// </summary>
             public virtual object Clone()
             {
-                SortedSet sl = new SortedSet(this.m_nSize);
-                Array.Copy(this.m_aoValues, 0, sl.m_aoValues, 0, this.m_nSize);
-                sl.m_nSize = this.m_nSize;
-                sl.m_nVersion = this.m_nVersion;
-                sl.m_compCurrent = this.m_compCurrent;
-                return sl;
+                SortedSet ssClone = new SortedSet(this.m_nSize);
+                Array.Copy(this.m_aoValues, 0, ssClone.m_aoValues, 0, this.m_nSize);
+                ssClone.m_nSize = this.m_nSize;
+                ssClone.m_nVersion = this.m_nVersion;
+                ssClone.m_compCurrent = this.m_compCurrent;
+                return ssClone;
             }
 
             public virtual bool Contains(object objValue)
@@ -238,9 +238,9 @@ namespace GalroRo.Interior.Collections
             /// </summary>
             public Array ToArray(Type typeArray)
             {
-                Array m_saValues = Array.CreateInstance(typeArray, this.Count);
-                this.CopyTo(m_saValues, 0);
-                return m_saValues;
+                Array arrValues = Array.CreateInstance(typeArray, this.Count);
+                this.CopyTo(arrValues, 0);
+                return arrValues;
             }
 
             [Serializable]

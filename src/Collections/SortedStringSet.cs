@@ -624,7 +624,7 @@ namespace GalroRo.Interior.Collections
 			private int m_nStartIndex;
 			private int	m_nEndIndex;
 			private int	m_nVersion;
-			private bool b_bCurrent;
+			private bool m_bCurrent;
 
 			internal SortedStringSetEnumerator(SortedStringSet sssOwner, int index, int count) 
 			{
@@ -634,7 +634,7 @@ namespace GalroRo.Interior.Collections
 				m_nStartIndex = index;
 				m_nEndIndex = index + count;
 				m_nVersion = sssOwner.m_nVersion;
-				b_bCurrent = false;
+				m_bCurrent = false;
 			}
 
 			public object Clone()
@@ -651,10 +651,10 @@ namespace GalroRo.Interior.Collections
 				m_nIndex++;
 				if (m_nIndex < m_nEndIndex)
 				{  
-					b_bCurrent = true;
+					m_bCurrent = true;
 					return true;
 				}
-				b_bCurrent = false;
+				m_bCurrent = false;
 				return false;
 			}
 
@@ -662,7 +662,7 @@ namespace GalroRo.Interior.Collections
 			{
 				get 
 				{
-					if (!b_bCurrent) 
+					if (!m_bCurrent) 
 					{
 						throw new InvalidOperationException("InvalidOperation_EnumOpCantHappen");
 					}
@@ -680,7 +680,7 @@ namespace GalroRo.Interior.Collections
 					{
 						throw new InvalidOperationException("EnumFailedVersion");
 					}
-					if (!b_bCurrent) 
+					if (!m_bCurrent) 
 					{
 						throw new InvalidOperationException("InvalidOperation_EnumOpCantHappen");
 					}
@@ -697,7 +697,7 @@ namespace GalroRo.Interior.Collections
 				}
 				// Returns to the state before the first element, so the next MoveNext starts over.
 				m_nIndex = m_nStartIndex - 1;
-				b_bCurrent = false;
+				m_bCurrent = false;
 			}
 		}
 
