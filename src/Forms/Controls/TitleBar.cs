@@ -57,21 +57,21 @@ namespace GalroRo.Interior.Forms.Controls
         private void FillGentleBevel(Graphics g, Color colMid, float fltMidPoint)
         {
             Color[] acolBar = {colMid, ControlPaint.LightLight(colMid), ControlPaint.Dark(colMid) };
-            float[] afltTemp = { 0.0f, 1.0f - fltMidPoint, 1.0f };
+            float[] afltPositions = { 0.0f, 1.0f - fltMidPoint, 1.0f };
             ColorBlend cbVGrad = new ColorBlend();
             cbVGrad.Colors = acolBar;
-            cbVGrad.Positions = afltTemp;
+            cbVGrad.Positions = afltPositions;
 
             // The two end colours are placeholders; InterpolationColors below replaces them with
             // the three-stop blend.
-            LinearGradientBrush br1 = new LinearGradientBrush(new Point(0, 0),
+            LinearGradientBrush lgbBar = new LinearGradientBrush(new Point(0, 0),
                                                               new Point(0, this.Height),
                                                               Color.Black,
                                                               Color.Black);
-            br1.InterpolationColors = cbVGrad;
+            lgbBar.InterpolationColors = cbVGrad;
 
             Rectangle recArea = new Rectangle(0, 0, this.Width, this.Height);
-            g.FillRectangle(br1, recArea);
+            g.FillRectangle(lgbBar, recArea);
 
             ControlPaint.DrawBorder(g,
                                     recArea,
@@ -88,7 +88,7 @@ namespace GalroRo.Interior.Forms.Controls
                                     1,
                                     ButtonBorderStyle.Outset);
 
-            br1.Dispose();
+            lgbBar.Dispose();
         }
     }
 }

@@ -39,9 +39,9 @@ namespace GalroRo.Interior.Forms.Dialogs
         private string m_strActionVerb = string.Empty;
 
         //  public methods ////////////////////////////////////////////
-        public void AddColumn(string strName, string strMeathodPath)
+        public void AddColumn(string strName, string strPropertyPath)
         {
-            Column_Add(strName, strMeathodPath);
+            Column_Add(strName, strPropertyPath);
         }
 
         public void ClearDocument()
@@ -49,16 +49,16 @@ namespace GalroRo.Interior.Forms.Dialogs
             lvDocuments.Items.Clear();
         }
 
-        public void AddDocument(object strDocuments)
+        public void AddDocument(object objDocument)
         {
-            Row_Add(strDocuments);
+            Row_Add(objDocument);
         }
 
-        public void AddDocuments(object[] astrDocuments)
+        public void AddDocuments(object[] aobjDocuments)
         {
-            for (int d = 0; d < astrDocuments.Length; d++)
+            for (int d = 0; d < aobjDocuments.Length; d++)
             {
-                Row_Add(astrDocuments[d]);
+                Row_Add(aobjDocuments[d]);
             }
         }
 
@@ -68,14 +68,14 @@ namespace GalroRo.Interior.Forms.Dialogs
         /// </summary>
         public object[] GetActionDocuments()
         {
-            object[] astrResult = new object[lvDocuments.CheckedItems.Count];
+            object[] aobjResult = new object[lvDocuments.CheckedItems.Count];
 
             for (int d = 0; d < lvDocuments.CheckedItems.Count; d++)
             {
-                astrResult[d] = lvDocuments.CheckedItems[d].Tag;
+                aobjResult[d] = lvDocuments.CheckedItems[d].Tag;
             }
 
-            return astrResult;
+            return aobjResult;
         }
 
         // events ///////////////////////////////
@@ -152,7 +152,7 @@ namespace GalroRo.Interior.Forms.Dialogs
             btnActNone.Text = m_strActionVerb + " None";
         }
 
-        public ColumnHeader Column_Add(string strName, string strMeathodPath)
+        public ColumnHeader Column_Add(string strName, string strPropertyPath)
         {
             // A column with the same name is reused and only its path replaced; rows already added
             // keep their old values.
@@ -166,7 +166,7 @@ namespace GalroRo.Interior.Forms.Dialogs
             }
             if (chdrResult != null)
             {
-                chdrResult.Tag = strMeathodPath;
+                chdrResult.Tag = strPropertyPath;
             }
             return chdrResult;
         }

@@ -685,10 +685,10 @@ namespace GalroRo.Interior.Forms.Dialogs
 			}
 			set 
 			{
-				// Any nonzero method value turns on "Use". Any value other than WildCard selects
+				// Any method other than Normal turns on "Use". Any value other than WildCard selects
 				// index 1. Changing cbUse.Checked fires cbUse_CheckedChanged, which bumps the
 				// change version and enables or disables the method list.
-				cbUse.Checked = (int)value != 0;
+				cbUse.Checked = value != SearchReplace.Meathod.Normal;
 				if (cbUse.Checked)
 				{
 					cbSearchMeathod.SelectedIndex = value == SearchReplace.Meathod.WildCard ? 0 : 1;

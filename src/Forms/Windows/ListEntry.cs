@@ -46,9 +46,9 @@ namespace GalroRo.Interior.Forms.Windows {
         }
 
         public int CompareTo( object obj ) {
-            ListEntry lfe = (ListEntry)obj;
+            ListEntry leOther = (ListEntry)obj;
             // Orders by name, ignoring case. obj must be a ListEntry or the cast throws.
-            return string.Compare( this.strName, lfe.strName, true );
+            return string.Compare( this.strName, leOther.strName, true );
         }
     }
 }

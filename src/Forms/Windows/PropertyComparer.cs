@@ -17,32 +17,32 @@ namespace GalroRo.Interior.Forms.Windows {
 		/// Creates a comparer.
 		/// </summary>
 		/// <param name="typeObject">The type of objects that are to be sorted</param>
-		/// <param name="strMeathod">The property that should be used to sort.</param>
-		public PropertyComparer( Type typeObject, string strMeathod ) {
+		/// <param name="strProperty">The property that should be used to sort.</param>
+		public PropertyComparer( Type typeObject, string strProperty ) {
 			// Only public instance properties are found. An unknown name throws, with that name as
 			// the parameter name.
-			PropertyInfo piProp = typeObject.GetProperty( strMeathod );
+			PropertyInfo piProp = typeObject.GetProperty( strProperty );
 
 			if (piProp == null)
-				throw new ArgumentException( "The compare property is unknown.", strMeathod );
+				throw new ArgumentException( "The compare property is unknown.", strProperty );
 
-			Type[] aoType = { typeof( object ) };
+			Type[] atypeParams = { typeof( object ) };
 
 			// GetGetMethod returns only a public getter.
 			miGetValue = piProp.GetGetMethod();
 			// Only a CompareTo(object) overload is taken, so int compares numerically (9 before
 			// 10). Types without one fall back to text comparison.
-			miCompareValue = piProp.PropertyType.GetMethod( "CompareTo", aoType );
+			miCompareValue = piProp.PropertyType.GetMethod( "CompareTo", atypeParams );
 		}
 
 		/// <summary>
 		/// Creates a comparer.
 		/// </summary>
 		/// <param name="typeObject">The type of objects that are to be sorted</param>
-		/// <param name="strMeathod">The property that should be used to sort.</param>
+		/// <param name="strProperty">The property that should be used to sort.</param>
 		/// <param name="bInvert">True if reverse sort is desired</param>
-		public PropertyComparer( Type typeObject, string strMeathod, bool bInvert )
-			: this( typeObject, strMeathod ) {
+		public PropertyComparer( Type typeObject, string strProperty, bool bInvert )
+			: this( typeObject, strProperty ) {
 			this.bInvert = bInvert;
 		}
 
