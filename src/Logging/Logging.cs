@@ -29,10 +29,10 @@ namespace GalroRo.Interior.Logging
 		/// This property is thread safe.</remarks>
 		/// <example>How to add and configure logging targets, and turn off logging.
 		/// <code><![CDATA[
-		/// Logging.Sinks.Add(new DebugOutputLogTarget("Debug Output", Logging.Sinks.Disabled));
-		/// Logging.Sinks.Add(new FileLogTagetak("output.log", Logging.Sinks.Disabled));
-		/// Logging.Sinks.EnableAll("Debug Output");
-		/// Logging.MasterFilter = MessageType.Exceptions | MessageType.Configuration;
+		/// Logging.Sinks.Add(new LogFileSink(MessageType.All, @"C:\Logs", "output"));
+		/// Logging.Sinks.Add(new EventLogSink(MessageType.Error | MessageType.Critical, "MyApp"));
+		/// Logging.MasterFilter = MessageType.Error | MessageType.Warning;
+		/// Logging.MasterFilter = MessageType.None;
 		/// ]]></code></example>
 		public static LogSinkCollection Sinks
 		{

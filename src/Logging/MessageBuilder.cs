@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using System.Timers;
 
 namespace GalroRo.Interior.Logging
 {
@@ -213,8 +212,8 @@ namespace GalroRo.Interior.Logging
 				{
 					// Any run of CR and LF characters becomes a single line break. Blank lines are
 					// therefore dropped, and the only line terminator used is AppendLine's.
-					case (char)0xA:
-					case (char)0xD:
+					case '\n':
+					case '\r':
 						bNeedNewLine = true;
 						break;
 

@@ -173,22 +173,22 @@ namespace GalroRo.Interior.Logging.Formater
         //------------------------------------------------------------
         private void _ProcessString( string strMessage, bool bCloseLine )
         {
-            String[] _astrLines= null;
+            String[] astrLines= null;
             String strLine;
             int intIndex= 0;
 
             //..................................
-            _astrLines = strMessage.Split( _acCRNL );
-			while( intIndex < _astrLines.Length )
+            astrLines = strMessage.Split( _acCRNL );
+			while( intIndex < astrLines.Length )
 			{
-				strLine = _astrLines[intIndex];
+				strLine = astrLines[intIndex];
 				if( strLine.Length > 0 )
 				{
 				    _LineOpen( String.Empty );
 
 				    _sbBuffer.Append( strLine );
 
-				    if( intIndex < _astrLines.Length - 1 || bCloseLine )
+				    if( intIndex < astrLines.Length - 1 || bCloseLine )
 				    {
 				        _LineClose();
 				    }
@@ -282,11 +282,11 @@ namespace GalroRo.Interior.Logging.Formater
 
         private readonly StringBuilder _sbBuffer = new StringBuilder();
         private readonly char[]     _acCRNL= { '\r','\n' };
-		private bool				_bMessageOpen = false; //!local
-		private bool				_bLineOpen = false; //! local
-        private int                 _intIndentLevel = 0; //! local
+		private bool				_bMessageOpen = false;
+		private bool				_bLineOpen = false;
+        private int                 _intIndentLevel = 0;
 
-        private readonly AdditionalInfoProcessor _aiAddInfo= null; //!local
+        private readonly AdditionalInfoProcessor _aiAddInfo= null;
 
         //--------------------------------------------------------------------
         #endregion Private Fields

@@ -102,13 +102,9 @@ namespace GalroRo.Interior.Logging.LogSinks
 
         }
 
-        #region Private Methods
+        #region Private Fields
 
         private readonly global::GalroRo.Interior.Logging.Formater.TextFormaterVirtical _tfvFormatter;
-
-        #endregion
-
-        #region Private Fields
 
         EventLog _eventLog;
 

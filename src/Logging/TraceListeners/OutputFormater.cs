@@ -51,17 +51,17 @@ namespace GalroRo.Interior.Logging.TraceListeners
 
         private void _ProcessString( string strMessage, string strCategory, bool bCloseLine )
         {
-            String[] _astrLines= null;
+            String[] astrLines= null;
             String strLine;
             int intIndex= 0;
 
             bool	bStamped= false;
 
             //..................................
-            _astrLines = strMessage.Split( _acCRNL );
-			while( intIndex < _astrLines.Length )
+            astrLines = strMessage.Split( _acCRNL );
+			while( intIndex < astrLines.Length )
 			{
-				strLine = _astrLines[intIndex];
+				strLine = astrLines[intIndex];
 				if( strLine.Length > 0 )
 				{
 				    if( _LineOpen( !bStamped, strCategory ) )
@@ -71,7 +71,7 @@ namespace GalroRo.Interior.Logging.TraceListeners
 
 				    _sbBuffer.Append( strLine );
 
-				    if( intIndex < _astrLines.Length - 1 || bCloseLine )
+				    if( intIndex < astrLines.Length - 1 || bCloseLine )
 				    {
 				        _LineClose();
 				    }
