@@ -46,7 +46,7 @@ namespace GalroRo.Interior.Product
 
 			CompileErrorInfo(sbBody);
 			CompileMachineInfo(sbBody);
-			CompileAppInstanceInfo(sbBody);
+			CompileProcessInfo(sbBody);
 
 			CloseErrorMessage( sbBody );
 
@@ -161,7 +161,7 @@ namespace GalroRo.Interior.Product
 		/// Adds process information to the error report.
 		/// </summary>
 		/// <param name="sbBody">Message body</param>
-		private void CompileAppInstanceInfo( StringBuilder sbBody )
+		private void CompileProcessInfo( StringBuilder sbBody )
 		{
 			sbBody.Append("<TABLE WIDTH=100% CELLPADDING=1 CELLSPACING=1>\r\n");
 			// This table has three columns so each module row can hold name, path and version; the
@@ -183,17 +183,17 @@ namespace GalroRo.Interior.Product
 			sbBody.Append("</TR>\r\n");
 			// One row is written per module loaded in the process. A module with no file version
 			// leaves that cell empty.
-			foreach(ProcessModule m in m_procError.Modules)
+			foreach(ProcessModule pmModule in m_procError.Modules)
 			{
 				sbBody.Append("<TR>\r\n");
 				sbBody.Append("<TD><B>");
-				sbBody.Append( m.ModuleName );
+				sbBody.Append( pmModule.ModuleName );
 				sbBody.Append("</B></TD>\r\n");
 				sbBody.Append("<TD>");
-				sbBody.Append( m.FileName );
+				sbBody.Append( pmModule.FileName );
 				sbBody.Append("</TD>\r\n");
 				sbBody.Append("<TD>");
-				sbBody.Append( m.FileVersionInfo.FileVersion );
+				sbBody.Append( pmModule.FileVersionInfo.FileVersion );
 				sbBody.Append("</TD>\r\n");
 				sbBody.Append("</TR>\r\n");
 			}

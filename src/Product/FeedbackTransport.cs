@@ -12,7 +12,7 @@ using System.Web;
 namespace GalroRo.Interior.Product
 {
 	/// <summary>
-	/// Summary description for FeedbackTransport.
+	/// Sends feedback to the error gathering website, and error reports by mail.
 	/// </summary>
 	public class FeedbackTransport
 	{
@@ -30,20 +30,20 @@ namespace GalroRo.Interior.Product
 			String strResult = String.Empty;
 
 			HttpWebRequest reqUpload = (HttpWebRequest)WebRequest.Create(strDestination);
-			HttpWebResponse res = null;
+			HttpWebResponse resUpload = null;
 			StringBuilder sbMessage = new StringBuilder();
 			StreamWriter swOutput = null;
 			StreamReader srInput = null;
 
 			try 
 			{
-				Process thisProcess = Process.GetCurrentProcess();
+				Process procCurrent = Process.GetCurrentProcess();
 
 				sbMessage.Append("Application=");
-				sbMessage.Append( System.Web.HttpUtility.UrlEncode( thisProcess.ProcessName ) );
+				sbMessage.Append( System.Web.HttpUtility.UrlEncode( procCurrent.ProcessName ) );
 				sbMessage.Append("&Version=");
 				sbMessage.Append( System.Web.HttpUtility.UrlEncode( 
-					thisProcess.MainModule.FileVersionInfo.ProductVersion ) );
+					procCurrent.MainModule.FileVersionInfo.ProductVersion ) );
 				sbMessage.Append("&Message=");
 				sbMessage.Append( System.Web.HttpUtility.UrlEncode( strMessage ) );
 				sbMessage.Append("&From=");
@@ -69,19 +69,19 @@ namespace GalroRo.Interior.Product
 				// exception path, and a second Close has no effect.
 				swOutput.Close();
 
-				res = (HttpWebResponse)reqUpload.GetResponse();
+				resUpload = (HttpWebResponse)reqUpload.GetResponse();
 
-				srInput = new StreamReader(res.GetResponseStream());
+				srInput = new StreamReader(resUpload.GetResponseStream());
 				strResult = srInput.ReadToEnd().Trim();
 
 				srInput.Close();
-				res.Close();
+				resUpload.Close();
 			}
 			finally
 			{
 				if (swOutput != null) swOutput.Close();
 				if (srInput != null) srInput.Close();
-				if (res != null) res.Close();
+				if (resUpload != null) resUpload.Close();
 			}
 
 			return strResult;
@@ -98,19 +98,19 @@ namespace GalroRo.Interior.Product
 			// caller gets no sign that nothing was sent.
 			try
 			{
-				MailMessage mmAssertion = new MailMessage();
-				SmtpClient client = new SmtpClient(strServer);
+				MailMessage mmReport = new MailMessage();
+				SmtpClient scClient = new SmtpClient(strServer);
 
-				mmAssertion.To.Add( strDestination );
+				mmReport.To.Add( strDestination );
 				// Spaces in the user name are replaced so the name forms one address part.
-				mmAssertion.From = new MailAddress(Environment.UserName.Replace(' ','_') + "@home.com");
-				mmAssertion.Subject = "Error in application '" + 
+				mmReport.From = new MailAddress(Environment.UserName.Replace(' ','_') + "@home.com");
+				mmReport.Subject = "Error in application '" + 
 					Process.GetCurrentProcess().ProcessName + "'";
-				mmAssertion.Body = erSend.Compile();
-				mmAssertion.IsBodyHtml = true;
+				mmReport.Body = erSend.Compile();
+				mmReport.IsBodyHtml = true;
 
-				client.Credentials = CredentialCache.DefaultNetworkCredentials;
-				client.Send( mmAssertion );
+				scClient.Credentials = CredentialCache.DefaultNetworkCredentials;
+				scClient.Send( mmReport );
 			}
 			catch (Exception)
 			{

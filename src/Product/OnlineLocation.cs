@@ -17,12 +17,12 @@ namespace GalroRo.Interior.Product
 		/// strKey must be the same key that was passed to EncodeProductLocation to produce the
 		/// stored setting.
 		/// </summary>
-		public OnlineLocation( String strKey, SettingStore lsSource )
+		public OnlineLocation( String strKey, SettingStore ssSource )
 		{
 			String strProductSecure;
 
 			// Get Protected Setting
-			strProductSecure = ((Setting)lsSource).GetValue<String>("Application\\OnlineLocation", String.Empty );
+			strProductSecure = ssSource.GetValue<String>("Application\\OnlineLocation", String.Empty );
 
 			DecodeProductLocation( strKey, strProductSecure );
 
@@ -208,10 +208,8 @@ namespace GalroRo.Interior.Product
 		{
 			try
 			{
-				Uri uriTest;
-
 				// A null, empty, relative or malformed string throws here and gives false.
-				uriTest = new Uri( strURL );
+				new Uri( strURL );
 				return true;
 			}
 			catch (Exception)
