@@ -14,10 +14,10 @@ namespace GalroRo.Interior.Tools
 		/// </summary>
 		public static MemoryStream SerializeBinary(Object request) 
 		{
-			BinaryFormatter formater = new BinaryFormatter();
+			BinaryFormatter bfFormatter = new BinaryFormatter();
 
 			MemoryStream memStream = new MemoryStream();
-			formater.Serialize(memStream, request);
+			bfFormatter.Serialize(memStream, request);
 
 			return memStream;
 		} 
@@ -25,9 +25,9 @@ namespace GalroRo.Interior.Tools
 		public static object DeSerializeBinary(MemoryStream memStream)
 		{
 			memStream.Position = 0;
-			BinaryFormatter formater = new BinaryFormatter();
+			BinaryFormatter bfFormatter = new BinaryFormatter();
 
-			object obj = formater.Deserialize(memStream);
+			object obj = bfFormatter.Deserialize(memStream);
 			// Closes the caller's stream, so it cannot be read again.
 			memStream.Close();
 

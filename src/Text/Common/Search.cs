@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 namespace GalroRo.Interior.Text.Common
 {
 	/// <summary>
-	/// Summary description for Search.
+	/// Converts wildcard text into regular expression, SQL LIKE and view filter forms.
 	/// </summary>
 	public class Search
 	{
