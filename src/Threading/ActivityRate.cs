@@ -60,9 +60,9 @@ namespace GalroRo.Interior.Threading
 				// Go backwards, so we can remove old samples as we go.
 				for (int i = m_lstSamples.Count - 1; i >= 0; i--)
 				{
-					Sample s = m_lstSamples[i];
+					Sample smpSample = m_lstSamples[i];
 
-					TimeSpan tsSample = s.Age;
+					TimeSpan tsSample = smpSample.Age;
 					if (tsSample > m_tsDecayWindow)
 					{	// Remove no longer used samples
 						// Walking from the end keeps the indices of unvisited entries valid after
@@ -75,16 +75,16 @@ namespace GalroRo.Interior.Threading
 						if (tsSample > tsMaxTime)
 						{ tsMaxTime = tsSample; }
 						// Sum up number changed
-						intSum += s.Count;
+						intSum += smpSample.Count;
 					}
 				}
 
 				// Avoid possible DivideByZeroException
 				if (tsMaxTime.Ticks > 0)
 				{
-					// Ticks are 100 ns, so dividing by 10,000,000 gives seconds: 30 events over a
-					// 3-second-old oldest sample gives 10 per second.
-					return (decimal)intSum / (((decimal)tsMaxTime.Ticks) / 10000000);
+					// Ticks divided by TicksPerSecond give seconds: 30 events over a 3-second-old
+					// oldest sample gives 10 per second.
+					return (decimal)intSum / (((decimal)tsMaxTime.Ticks) / TimeSpan.TicksPerSecond);
 				}
 				// Also reached when all samples are too new to have a measurable age, or when all
 				// of them were pruned.

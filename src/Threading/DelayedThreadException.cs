@@ -7,7 +7,7 @@ namespace GalroRo.Interior.Threading
         /// <summary>
         /// Only constructor, so the causing error stays reachable through InnerException.
         /// </summary>
-        public DelayedThreadException(string strMessagem, Exception expInner) : base(strMessagem, expInner)
+        public DelayedThreadException(string strMessage, Exception expInner) : base(strMessage, expInner)
         {
         }
     }

@@ -278,7 +278,6 @@ namespace GalroRo.Interior.Threading
 				OnThreadStarted();
 				m_tsState.State = ThreadState.Status.Running;
 
-				Exception expError;
 				try
 				{
 					OnRun();
@@ -290,9 +289,8 @@ namespace GalroRo.Interior.Threading
 					OnThreadAborted( expAbort );
 				} catch( Exception exp )
 				{
-					expError = exp;
-					ThreadError = expError;
-					OnThreadError( expError );
+					ThreadError = exp;
+					OnThreadError( exp );
 				}
 
 				// True only when the stop was requested, false when OnRun returned or failed on
@@ -301,8 +299,7 @@ namespace GalroRo.Interior.Threading
 			}
 			catch( Exception exp )
 			{
-				Exception expError = exp;
-				ThreadError = expError;
+				ThreadError = exp;
 			}
 
 			m_atLastAction.Mark();

@@ -19,9 +19,9 @@ namespace GalroRo.Interior.Threading
 		{
 			m_lstTasks = new TaskQueue<TRun>( this );
 			if(typeof(TExe) == typeof(ExecutorPool<TRun>)) {
-				m_etExecutor = (TExe)(object)ExecutorPool<TRun>.Create(this);
+				m_etExecutor = (TExe)ExecutorPool<TRun>.Create(this);
 			} else
-				m_etExecutor = (TExe)(object)ExecutorThread<TRun>.Create(this);
+				m_etExecutor = (TExe)ExecutorThread<TRun>.Create(this);
 		}
 
 		protected override void DisposeObject( bool bDisposing )

@@ -7,9 +7,9 @@ namespace GalroRo.Interior.Threading.Executor
     {
         #region Private Constructor
 
-        private ExecutorThread( ITaskManager teOwner )
+        private ExecutorThread( ITaskManager tmOwner )
         {
-            m_teOwner= teOwner;
+            m_tmOwner= tmOwner;
         }
 
         #endregion Private Constructor
@@ -18,8 +18,8 @@ namespace GalroRo.Interior.Threading.Executor
 
         public override ThreadPriority ThreadPriority
         {
-            get{ return ((ThreadBase)m_teOwner).Thread_Priority; }
-            set{ ((ThreadBase)m_teOwner).Thread_Priority= value; }
+            get{ return ((ThreadBase)m_tmOwner).Thread_Priority; }
+            set{ ((ThreadBase)m_tmOwner).Thread_Priority= value; }
         }
 
         #endregion Protected Properties
@@ -73,7 +73,7 @@ namespace GalroRo.Interior.Threading.Executor
                         }
                         catch( Exception exp )
                         {
-                            m_teOwner.ReportError(exp);
+                            m_tmOwner.ReportError(exp);
                         }
 
                         return true;
@@ -88,9 +88,9 @@ namespace GalroRo.Interior.Threading.Executor
 
         #region Protected Methods
 
-        internal static Executor<TRun> Create( ITaskManager teOwner )
+        internal static Executor<TRun> Create( ITaskManager tmOwner )
         {
-            return new ExecutorThread<TRun>(teOwner);
+            return new ExecutorThread<TRun>(tmOwner);
         }
 
         #endregion Protected Methods
@@ -104,21 +104,21 @@ namespace GalroRo.Interior.Threading.Executor
 
         internal override bool ExecuteTask(TRun trNewTask)
         {
-            ITask itsk= null;
+            ITask tskRun= null;
 
             lock( m_objLock )
             {
                 m_trCurrentTask = trNewTask;
-                itsk = m_trCurrentTask;
+                tskRun = m_trCurrentTask;
             }
 
             try
             {
-                itsk.Execute( m_teOwner, (ITaskExecutor)m_teOwner );
+                tskRun.Execute( m_tmOwner, (ITaskExecutor)m_tmOwner );
             }
             catch( Exception exp )
             {
-                m_teOwner.ReportError(exp);
+                m_tmOwner.ReportError(exp);
             }
 
             lock( m_objLock )
@@ -131,22 +131,22 @@ namespace GalroRo.Interior.Threading.Executor
 
         internal override void AbandonActivity()
         {
-            ITask itsk= null;
+            ITask tskRun= null;
 
             lock( m_objLock )
             {
-                itsk = m_trCurrentTask;
+                tskRun = m_trCurrentTask;
             }
 
-            if( itsk != null )
+            if( tskRun != null )
             {
                 try
                 {
-                    itsk.Abandon();
+                    tskRun.Abandon();
                 }
                 catch( Exception exp )
                 {
-                    m_teOwner.ReportError(exp);
+                    m_tmOwner.ReportError(exp);
                 }
             }
         }
@@ -155,7 +155,7 @@ namespace GalroRo.Interior.Threading.Executor
 
         #region Private Fields
 
-        private ITaskManager m_teOwner;
+        private ITaskManager m_tmOwner;
 
         private object m_objLock= new object();
         private TRun m_trCurrentTask= default(TRun);

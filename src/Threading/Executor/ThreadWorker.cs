@@ -14,8 +14,8 @@ namespace GalroRo.Interior.Threading.Executor {
     public class ThreadWorker<TRun> : ThreadBase, ITaskExecutor where TRun : ITask {
         #region Static Fields
         /// <summary>
-        /// The shared counter is read and incremented without a lock, so workers created
-        /// concurrently could receive the same ID.
+        /// The shared counter is incremented atomically, so workers created concurrently still
+        /// receive different IDs.
         /// </summary>
         private static int s_intLastID = 0;
         #endregion
@@ -251,8 +251,7 @@ namespace GalroRo.Interior.Threading.Executor {
         #endregion
         #region Support Methods
         private static int GetNextWorkerID() {
-            int intNext = System.Threading.Interlocked.Increment(ref s_intLastID) - 1;
-            return intNext;
+            return System.Threading.Interlocked.Increment(ref s_intLastID) - 1;
         }
         #endregion
     }

@@ -16,13 +16,13 @@ namespace GalroRo.Interior.Threading.Model {
         private readonly TimeSpan m_tsMaxRunTime = TimeSpan.Zero;
         #endregion
         #region Constructors
-        internal AgendaItem( ISchedule scDiary, TimeSpan txMaxRunTime, TRun tRun ) {
+        internal AgendaItem( ISchedule scDiary, TimeSpan tsMaxRunTime, TRun tRun ) {
             // The start time is the creation time until the first real stamp, so a run-time limit
             // counts from when the item was added.
             m_dtLastStart = DateTime.Now;
             m_scDiary = scDiary;
             m_tRun = tRun;
-            m_tsMaxRunTime = txMaxRunTime;
+            m_tsMaxRunTime = tsMaxRunTime;
         }
         #endregion
         #region Public Methods

@@ -54,14 +54,14 @@ namespace GalroRo.Interior.Threading.Model {
         /// <summary>
         /// Add a manual schedule to the schedule list.
         /// </summary>
-        public AgendaItem<TRun> Add( ISchedule scDiary, TimeSpan txMaxRunTime, TRun tAdd ) {
+        public AgendaItem<TRun> Add( ISchedule scDiary, TimeSpan tsMaxRunTime, TRun tAdd ) {
             AgendaItem<TRun> aiFound = null;
             lock( m_objLock ) {
                 // Duplicates are detected with Object.Equals on the task, so equality overrides on
                 // TRun decide what counts as the same task.
                 aiFound = m_lstScheduledItems.Find( delegate( AgendaItem<TRun> test ) { return Object.Equals( test.Task, tAdd ); } );
                 if( aiFound == null ) {
-                    aiFound = new AgendaItem<TRun>( scDiary, txMaxRunTime, tAdd );
+                    aiFound = new AgendaItem<TRun>( scDiary, tsMaxRunTime, tAdd );
                     m_lstScheduledItems.Add( aiFound );
                 } else {
                     throw new ArgumentException( "Task already in the list." );

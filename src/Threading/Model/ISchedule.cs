@@ -16,8 +16,8 @@ namespace GalroRo.Interior.Threading.Model
 		/// <summary>
 		/// Returns the time until the next planned execution of the task
 		/// </summary>
-		/// <param name="dtAnchor">The time until the task should be executed</param>
-		/// <returns>System.Timers.Timer.Interval</returns>
+		/// <param name="dtAnchor">The time to measure from, usually the task's last start</param>
+		/// <returns>Milliseconds from now until the next run</returns>
         int TimeUntilNextRun( DateTime dtAnchor );
     }
 }

@@ -39,24 +39,24 @@ namespace GalroRo.Interior.Threading.Model
 		/// <summary>
 		/// Appends the supplied schedule to the end of the list.
 		/// </summary>
-		/// <param name="jfNew">The schedule to add.</param>
-		public void Add(ISchedule jfNew)
+		/// <param name="schNew">The schedule to add.</param>
+		public void Add(ISchedule schNew)
 		{
 			lock (m_objLock)
 			{
-				m_lstSchedules.Add(jfNew);
+				m_lstSchedules.Add(schNew);
 			}
 		}
 
 		/// <summary>
 		/// Removes the specified schedule from the collection.
 		/// </summary>
-		/// <param name="jfRemove">The schedule to remove.</param>
-		public void Remove(ISchedule jfRemove)
+		/// <param name="schRemove">The schedule to remove.</param>
+		public void Remove(ISchedule schRemove)
 		{
 			lock (m_objLock)
 			{
-				m_lstSchedules.Remove(jfRemove);
+				m_lstSchedules.Remove(schRemove);
 			}
 		}
 

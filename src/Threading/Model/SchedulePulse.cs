@@ -28,8 +28,7 @@ namespace GalroRo.Interior.Threading.Model {
 		/// </summary>
 		public int TimeUntilNextRun( DateTime dtAnchor )
 		{
-			DateTime dtDue = new DateTime();
-			dtDue = GetStartTime( dtAnchor );
+			DateTime dtDue = GetStartTime( dtAnchor );
 
 			return (int)Math.Min( Int32.MaxValue, ( dtDue - DateTime.Now ).TotalMilliseconds );
 		}
@@ -68,20 +67,20 @@ namespace GalroRo.Interior.Threading.Model {
 		/// </summary>
 		DateTime GetStartTime(DateTime dtAnchor)
 		{
-			long lO_Lord = 0;
-			long lGiveMeMyOwn = 0;
+			long lngPeriods = 0;
+			long lngStart = 0;
 
 			// With a 10-tick interval and anchor 47: 47 / 10 = 4, giving 40, which is below 47 so
 			// the result is 50; an anchor of 40 stays 40.
-			lO_Lord = dtAnchor.Ticks / m_tsRepeatInterval.Ticks;
-			lGiveMeMyOwn = lO_Lord * m_tsRepeatInterval.Ticks;
+			lngPeriods = dtAnchor.Ticks / m_tsRepeatInterval.Ticks;
+			lngStart = lngPeriods * m_tsRepeatInterval.Ticks;
 
 			// give us a start date that is after the current time
-			if(lGiveMeMyOwn < dtAnchor.Ticks) {
-				lGiveMeMyOwn += m_tsRepeatInterval.Ticks;
+			if(lngStart < dtAnchor.Ticks) {
+				lngStart += m_tsRepeatInterval.Ticks;
 			}
 
-			return new DateTime(lGiveMeMyOwn);
+			return new DateTime(lngStart);
 		}
 	} // class SchedulePulse
 } // namespace GalroRo.Interior.Threading.Model

@@ -10,7 +10,7 @@ namespace GalroRo.Interior.Threading.Model
 		/// <typeparam name="TRun">The runable task type.</typeparam>
 		public class TaskQueue<TRun> where TRun : ITask
 			{
-				#region Properties (3)
+				#region Fields
 
 				/// <summary>
 				/// Locker object for thread safe operation
@@ -25,9 +25,9 @@ namespace GalroRo.Interior.Threading.Model
 				/// </summary>
 				private readonly LinkedList<TRun> m_lstTasks = null;
 
-				#endregion Properties
+				#endregion Fields
 
-				#region Constructors (1)
+				#region Constructors
 
 				/// <summary>
 				/// Default constructor

@@ -14,9 +14,8 @@ namespace GalroRo.Interior.Threading.Model
 		// Constructors
 		public TimeRemaining(int nTimeLapse)
 		{
-			// One tick is 100 ns, so milliseconds times 10000 gives ticks; e.g. 250 ms adds
-			// 2,500,000 ticks.
-			_lnEndTime = (DateTime.Now.Ticks + (nTimeLapse * 10000L));
+			// Milliseconds times TicksPerMillisecond give ticks; e.g. 250 ms adds 2,500,000 ticks.
+			_lnEndTime = (DateTime.Now.Ticks + (nTimeLapse * TimeSpan.TicksPerMillisecond));
 		}
 
 
@@ -27,7 +26,7 @@ namespace GalroRo.Interior.Threading.Model
 			{
 				// Integer division rounds down, so under 1 ms left reads as 0 even before Expired
 				// is true.
-				long lnTimeLeft = ((_lnEndTime - DateTime.Now.Ticks) / 10000);
+				long lnTimeLeft = ((_lnEndTime - DateTime.Now.Ticks) / TimeSpan.TicksPerMillisecond);
 				return ((lnTimeLeft > 0) ? (int)lnTimeLeft : 0);
 			}
 		}

@@ -13,23 +13,23 @@ namespace GalroRo.Interior.Threading.Specialised
 		/// <typeparam name="TRes">The status type that represents the asynchronous response.</typeparam>
 		public class TaskResultPipe<TRes>
 			{
-				#region Properties
+				#region Fields
 				private readonly object m_objLock = new object();
 
 				/// <summary>
 				/// Newest result sits at the front and oldest at the back.
 				/// </summary>
-				private readonly LinkedList<TRes> m_lstTasks = null;
+				private readonly LinkedList<TRes> m_lstResults = null;
 				#endregion
 
-				#region Constructors (1)
+				#region Constructors
 
 				/// <summary>
 				/// Default constructor
 				/// </summary>
 				public TaskResultPipe()
 					{
-						m_lstTasks = new LinkedList<TRes>();
+						m_lstResults = new LinkedList<TRes>();
 					}
 
 				#endregion Constructors
@@ -45,17 +45,17 @@ namespace GalroRo.Interior.Threading.Specialised
 						get
 							{
 								lock (m_objLock)
-									return m_lstTasks.Count;
+									return m_lstResults.Count;
 							}
 					}
 				/// <summary>
 				/// Inserts the specified response into the collection.
 				/// </summary>
-				/// <param name="tskRequest">The response.</param>
-				public void Push(TRes tskRequest)
+				/// <param name="resPush">The response.</param>
+				public void Push(TRes resPush)
 					{
 						lock (m_objLock)
-							m_lstTasks.AddFirst(tskRequest);
+							m_lstResults.AddFirst(resPush);
 					}
 				/// <summary>
 				/// Removes and returns the oldest response from the collection.
@@ -63,19 +63,19 @@ namespace GalroRo.Interior.Threading.Specialised
 				/// <returns>The response.</returns>
 				public TRes Pop()
 					{
-						TRes tskResult;
+						TRes resResult;
 						lock (m_objLock)
 							{
 								// An empty pipe returns default(TRes), which for reference types
 								// is null and cannot be told apart from a pushed null.
-								tskResult = default(TRes);
-								if (m_lstTasks.Count > 0)
+								resResult = default(TRes);
+								if (m_lstResults.Count > 0)
 									{
-										tskResult = m_lstTasks.Last.Value;
+										resResult = m_lstResults.Last.Value;
 
-										m_lstTasks.RemoveLast();
+										m_lstResults.RemoveLast();
 									}
-								return tskResult;
+								return resResult;
 							}
 					}
 				/// <summary>
@@ -89,10 +89,10 @@ namespace GalroRo.Interior.Threading.Specialised
 							{
 								// Takes from the front, so the newest results come first; intMax
 								// of zero or less moves nothing.
-								while ((m_lstTasks.Count > 0) && (intMax > 0))
+								while ((m_lstResults.Count > 0) && (intMax > 0))
 									{
-										lstTarget.AddLast(m_lstTasks.First.Value);
-										m_lstTasks.RemoveFirst();
+										lstTarget.AddLast(m_lstResults.First.Value);
+										m_lstResults.RemoveFirst();
 										intMax -= 1;
 									}
 							}
@@ -105,12 +105,12 @@ namespace GalroRo.Interior.Threading.Specialised
 					{
 						lock (m_objLock)
 							{
-								while (m_lstTasks.Count > 0)
+								while (m_lstResults.Count > 0)
 									{
 										// Items are appended newest first, the reverse of Pop's
 										// order.
-										lstTarget.AddLast(m_lstTasks.First.Value);
-										m_lstTasks.RemoveFirst();
+										lstTarget.AddLast(m_lstResults.First.Value);
+										m_lstResults.RemoveFirst();
 									}
 							}
 					}
@@ -120,7 +120,7 @@ namespace GalroRo.Interior.Threading.Specialised
 				public void Clear()
 					{
 						lock (m_objLock)
-							m_lstTasks.Clear();
+							m_lstResults.Clear();
 					}
 
 				#endregion Methods
