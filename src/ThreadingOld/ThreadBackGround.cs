@@ -688,9 +688,9 @@ namespace GalroRo.Interior.ThreadingOld
 
 				if( m_alRequests.Count > 0 )
 				{
-					object theObject = m_alRequests[ 0 ];
+					object objRequest = m_alRequests[ 0 ];
 					m_alRequests.RemoveAt( 0 );
-					return theObject;
+					return objRequest;
 				}
 			
 				return null;
@@ -763,12 +763,12 @@ namespace GalroRo.Interior.ThreadingOld
 
 			// Copying to an array first lets the collection be iterated safely even if it is the
 			// queue itself.
-			object[] obAdd = new object[ colRequest.Count ];
-			colRequest.CopyTo( obAdd, 0 );
+			object[] aobjRemove = new object[ colRequest.Count ];
+			colRequest.CopyTo( aobjRemove, 0 );
 
-			for( int i = 0; i < obAdd.Length; i++ )
+			for( int i = 0; i < aobjRemove.Length; i++ )
 			{
-				m_alRequests.Remove( obAdd[ i ] );
+				m_alRequests.Remove( aobjRemove[ i ] );
 			}
 		}
 		//_______________________________________________________________________
@@ -792,7 +792,6 @@ namespace GalroRo.Interior.ThreadingOld
 		{
 			int nTimeWait;
 			Object objRequest;
-			Exception expError = null;
 
 			try
 			{
@@ -829,8 +828,7 @@ namespace GalroRo.Interior.ThreadingOld
 						}
 						catch( Exception exp )
 						{
-							expError = exp;
-							OnError( expError );
+							OnError( exp );
 						}
 					}
 					else
@@ -841,8 +839,7 @@ namespace GalroRo.Interior.ThreadingOld
 						}
 						catch( Exception exp )
 						{
-							expError = exp;
-							OnError( objRequest, expError );
+							OnError( objRequest, exp );
 						}
 					}
 

@@ -17,9 +17,9 @@ namespace GalroRo.Interior.ThreadingOld
 		#region Construction
 
 		//------------------------------------------------------------
-		public ThreadCallbackPoll( ThreadCallbackPollDelegate tpcbMeathod )
+		public ThreadCallbackPoll( ThreadCallbackPollDelegate tpcbMethod )
 		{
-			m_tpcbMeathod = tpcbMeathod;
+			m_tpcbMethod = tpcbMethod;
 		}
 
 		#endregion
@@ -63,19 +63,19 @@ namespace GalroRo.Interior.ThreadingOld
 
 		#endregion
 
-	    #region Protoected Methods
+	    #region Protected Methods
 
 		//------------------------------------------------------------
 		protected override int OnIdle()
 		{
 			// The delegate returns how long to wait before it is called again; the wait is kept
 			// between zero and the longest an int allows, as the schedules do.
-			return (int)Math.Max( 0, Math.Min( Int32.MaxValue, m_tpcbMeathod( this ).TotalMilliseconds ) );
+			return (int)Math.Max( 0, Math.Min( Int32.MaxValue, m_tpcbMethod( this ).TotalMilliseconds ) );
 		}
 
 		#endregion Protected Methods
 
-		ThreadCallbackPollDelegate m_tpcbMeathod;
+		ThreadCallbackPollDelegate m_tpcbMethod;
 
     }; // class ThreadCallbackPoll
 

@@ -68,9 +68,9 @@ namespace GalroRo.Interior.ThreadingOld
         #region Public Methods
 
         //--------------------------------------------------------------------
-        public void PushCallback( ThreadCallbackQueueDelegate tqcbMeathod, Object objState )
+        public void PushCallback( ThreadCallbackQueueDelegate tqcbMethod, Object objState )
         {
-            Request_Push( new _Callback_Entry( tqcbMeathod, objState ) );
+            Request_Push( new _Callback_Entry( tqcbMethod, objState ) );
         }
 
         //--------------------------------------------------------------------
@@ -81,14 +81,14 @@ namespace GalroRo.Interior.ThreadingOld
 
         #endregion
 
-	    #region Protoected Methods
+	    #region Protected Methods
 
 		//------------------------------------------------------------
 		protected override int OnRequest( object objRequest )
 		{
-		    _Callback_Entry _CallBack= (_Callback_Entry)objRequest;
+		    _Callback_Entry ceCallback= (_Callback_Entry)objRequest;
 
-		    _CallBack.DoCallback( this, false );
+		    ceCallback.DoCallback( this, false );
 
 			return 0;
 		}
@@ -100,9 +100,9 @@ namespace GalroRo.Interior.ThreadingOld
 
 		    while( Request_Count() > 0 )
 		    {
-				_Callback_Entry _CallBack= (_Callback_Entry)Request_Pop();
+				_Callback_Entry ceCallback= (_Callback_Entry)Request_Pop();
 
-				_CallBack.DoCallback( this, true );
+				ceCallback.DoCallback( this, true );
 		    }
 
 			base.OnStopping();
@@ -115,18 +115,18 @@ namespace GalroRo.Interior.ThreadingOld
 		//----------------------------------------------------------------
 		private class _Callback_Entry
 		{
-		    public _Callback_Entry( ThreadCallbackQueueDelegate bgcbMeathod, Object objState )
+		    public _Callback_Entry( ThreadCallbackQueueDelegate bgcbMethod, Object objState )
 		    {
-			    this.bgcbMeathod = bgcbMeathod;
+			    this.bgcbMethod = bgcbMethod;
 			    this.objState = objState;
 		    }
 
 		    public void DoCallback( ThreadCallbackQueue tqCaller, Boolean bExiting )
 		    {
-			    bgcbMeathod( tqCaller, objState, bExiting );
+			    bgcbMethod( tqCaller, objState, bExiting );
 		    }
 
-		    ThreadCallbackQueueDelegate bgcbMeathod;
+		    ThreadCallbackQueueDelegate bgcbMethod;
 		    Object objState;
 	    }
 

@@ -6,7 +6,7 @@ using GalroRo.Interior.Logging;
 namespace GalroRo.Interior.ThreadingOld
 {
 	/// <summary>
-	/// Performs work posted to it on a background thread, and yhese jpbs are returned here.
+	/// Performs work posted to it on a background thread, and these jobs are returned here.
 	/// </summary>
 	/// <remarks>
 	/// This thread must be started before it can receive work, and can only run one task at a time though it will queue subsequent requests.
@@ -69,7 +69,7 @@ namespace GalroRo.Interior.ThreadingOld
 		/// <remarks>
 		/// <para>This does NOT actually start the thread, just adds the job to the list of things to do. Use Start() to start jobs running.</para>
 		/// </remarks>
-		public JobMonitor AddJob(CallbackDelegate tqcbMeathod, string strName, object objState)
+		public JobMonitor AddJob(CallbackDelegate tqcbMethod, string strName, object objState)
 		{
 			// Holding SyncObject across push and start keeps a concurrent AddJob from interleaving
 			// between the queue write and the thread wake-up.
@@ -78,7 +78,7 @@ namespace GalroRo.Interior.ThreadingOld
 				// Throws before anything is queued, so a disposed queue never gains a job it could
 				// not run.
 				CheckDisposed();
-				JobExecute jeNew = new JobExecute(this, strName, tqcbMeathod, objState);
+				JobExecute jeNew = new JobExecute(this, strName, tqcbMethod, objState);
 				Request_Push(jeNew);
 				// Request_Push has just added this job, so the count is at least one here and
 				// Thread_Start is always called; it wakes a thread that OnIdle stopped once the
@@ -384,15 +384,15 @@ namespace GalroRo.Interior.ThreadingOld
 			/// <summary>Constructor of a job execute request.</summary>
 			/// <param name="tjqOwner">Manager object for the job, could be null if this is an empty job</param>
 			/// <param name="strName">Human readable name for the job</param>
-			/// <param name="bgcbMeathod">Method to call to execute the job</param>
+			/// <param name="bgcbMethod">Method to call to execute the job</param>
 			/// <param name="objState">State object for the job</param>
-			internal JobExecute(ThreadJobQueue tjqOwner, string strName, CallbackDelegate bgcbMeathod, object objState)
+			internal JobExecute(ThreadJobQueue tjqOwner, string strName, CallbackDelegate bgcbMethod, object objState)
 			{
 				// A null owner marks the placeholder EmptyJob; every update method returns early
 				// when the owner is null.
 				m_tjqOwner = tjqOwner;
 				m_strName = strName;
-				m_bgcbMeathod = bgcbMeathod;
+				m_bgcbMethod = bgcbMethod;
 				m_objState = objState;
 				// One monitor per job, created here, so all callers share the same instance
 				// through SafeInterface.
@@ -574,7 +574,7 @@ namespace GalroRo.Interior.ThreadingOld
 					//! Notify over this Job state change
 					m_tjqOwner.FireJobProgress(m_juNotify);
 					// Call the actual job
-					this.m_bgcbMeathod(this, this.m_objState, bExiting);
+					this.m_bgcbMethod(this, this.m_objState, bExiting);
 					// Update job status unless an exception or something
 					lock (this.m_objLock)
 					{
@@ -626,7 +626,7 @@ namespace GalroRo.Interior.ThreadingOld
 
 			#region fields
 			private ThreadJobQueue m_tjqOwner;
-			private CallbackDelegate m_bgcbMeathod;
+			private CallbackDelegate m_bgcbMethod;
 			private object m_objState;
 			private JobMonitor m_juNotify = null;
 			private string m_strName = string.Empty;
