@@ -52,9 +52,9 @@ namespace GalroRo.Interior.WEB
 				/// <summary>
 				/// Collapse white space and trim spaces, double quotes, quotes and / from the ends of strings
 				/// </summary>
-				/// <param name="strOrigioanl">String to clean</param>
+				/// <param name="strOriginal">String to clean</param>
 				/// <returns>Cleaned string</returns>
-				public static String CleanString(String strOrigioanl)
+				public static String CleanString(String strOriginal)
 					{
 						String strLine;
 
@@ -62,12 +62,12 @@ namespace GalroRo.Interior.WEB
 						// before trimming.
 						Regex reDoubleSpace = new Regex(@"\s+", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
-						Char[] chBadChars = new char[] { ' ', '"', '\'', '/' };
+						Char[] achBadChars = new char[] { ' ', '"', '\'', '/' };
 
-						strLine = reDoubleSpace.Replace(strOrigioanl, " ");
+						strLine = reDoubleSpace.Replace(strOriginal, " ");
 
 						// Trims from both ends, so "'/path/'" becomes "path".
-						return strLine.Trim(chBadChars);
+						return strLine.Trim(achBadChars);
 					}
 
 				/// <summary>

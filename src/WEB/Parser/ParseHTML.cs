@@ -185,7 +185,7 @@ namespace GalroRo.Interior.WEB.Parser
 			int intOffset		= 0;
 			int intInner		= 0;
 			string strInner		= null;
-			bool boolClosing	= false;
+			bool bClosing	= false;
 
 			string strTagName;
 			TagID tiTagName;
@@ -220,7 +220,7 @@ namespace GalroRo.Interior.WEB.Parser
 						phtReceiver.OnInnerText(this, strInner);
 					}
 
-					boolClosing = false;
+					bClosing = false;
 
 					// Tag starts at <
 					awpWords[0].Offset = intOffset;
@@ -231,7 +231,7 @@ namespace GalroRo.Interior.WEB.Parser
 					if (intOffset < intLength && strPageHTML[intOffset] == '/')
 					{
 						intOffset++;
-						boolClosing = true;
+						bClosing = true;
 					}
 
 					// Tag Name begins here
@@ -302,7 +302,7 @@ namespace GalroRo.Interior.WEB.Parser
 
 
 					// Process a tag that doesn't close
-					if (!boolClosing)
+					if (!bClosing)
 					{
 						// Check if this tag needs to be added to the stack
 
@@ -734,7 +734,7 @@ namespace GalroRo.Interior.WEB.Parser
 
 
 		// *********************************************************************
-		// * DATA MEMBERS
+		// * TAG NAME CACHE
 		public class HTMLTagCache
 		{
 			TagID m_enumMissing;

@@ -76,16 +76,16 @@ namespace GalroRo.Interior.WEB.Resource {
                 hwrResponse = (HttpWebResponse)m_hwrRequest.GetResponse( );
                 resPage.ResponseURL = hwrResponse.ResponseUri.AbsoluteUri;
                 streamResponse = hwrResponse.GetResponseStream( );
-                byte[] dataStore = new byte[ 1024 ];
+                byte[] abDataStore = new byte[ 1024 ];
                 int nSize = 0;
                 //Get the data
                 do {
                     //Read the data
-                    nSize = streamResponse.Read( dataStore, 0, dataStore.Length );
+                    nSize = streamResponse.Read( abDataStore, 0, abDataStore.Length );
                     //Check if data has been read
                     if( nSize > 0 ) {
                         //Add to result
-                        resPage.AppendData( dataStore, nSize );
+                        resPage.AppendData( abDataStore, nSize );
                     }
                 } while ( nSize > 0 );
                 resPage.DownloadComplete( );

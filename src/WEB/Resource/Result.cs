@@ -12,7 +12,7 @@ namespace GalroRo.Interior.WEB.Resource
 
 
 /// <summary>
-/// The abstract base class of types returned by <see cref="Provider"/>-derived types when processing a <see cref="Request"/>.
+/// The abstract base class of the results that <see cref="ResourceFetch"/> and <see cref="ResourceFetch_Async"/> fill.
 /// </summary>
 public abstract class Result : IDisposable
 {
@@ -96,7 +96,7 @@ public abstract class Result : IDisposable
   #region ResponseURL [property]
 
   /// <summary>
-  /// Gets or sets the (potentially redirected) URL that the <see cref="Request"/> resulted in.
+  /// Gets or sets the (potentially redirected) URL that the request resulted in.
   /// </summary>
   /// <value>URL.</value>
   public string ResponseURL

@@ -266,26 +266,26 @@ namespace GalroRo.Interior.WEB.Resource
 				public static String CreateDigest(String strWEBPage)
 					{
 						// Create a new StringBuilder
-						StringBuilder strHash = new StringBuilder();
+						StringBuilder sbHash = new StringBuilder();
 
 						// Create an instance of the CryptoServiceProvider object
 						// for computing the message digest.
-						MD5CryptoServiceProvider obMD5 = new MD5CryptoServiceProvider();
+						MD5CryptoServiceProvider md5Hash = new MD5CryptoServiceProvider();
 
 						// Convert the input string to a byte array and compute
 						// the hash
 						byte[] abPackage = System.Text.Encoding.ASCII.GetBytes(strWEBPage);
-						byte[] abHash = obMD5.ComputeHash(abPackage);
+						byte[] abHash = md5Hash.ComputeHash(abPackage);
 
 						// Loop through each byte of the hashed data and 
 						// format each one as a hexadecimal string:
 						for (int i = 0; i < abHash.Length; i++)
 							{
 								// Upper case hex, two digits per byte: 32 characters for MD5.
-								strHash.Append(abHash[i].ToString("X2"));
+								sbHash.Append(abHash[i].ToString("X2"));
 							}
 						// Return the MD5 hash as a string
-						return strHash.ToString();
+						return sbHash.ToString();
 					}
 
 				/// <summary>
