@@ -212,8 +212,8 @@ namespace GalroRo.Interior.Settings
         /// </summary>
         public bool HasChildren()
         {
-            var sg = this._objValue as SettingCollection;
-            return (sg != null && sg.Count > 0);
+            var scChildren = this._objValue as SettingCollection;
+            return (scChildren != null && scChildren.Count > 0);
         }
 
         /// <summary>
